@@ -1,0 +1,18 @@
+using Electroid.Models;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Web.Http;
+
+namespace Electroid.Controllers
+{
+    public class DeviceAnalysisController : ApiController
+    {
+        [HttpGet]
+        public List<string> Get(int houseId, int monthNo, int yearNo)
+        {
+            BillEstimation be = new BillEstimation();
+            return be.getdeviceDetails(houseId, monthNo, yearNo);
+
+        }
+    }
+}

@@ -1,0 +1,103 @@
+using Electroid.Models;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Web.Http;
+
+namespace Electroid.Controllers
+{
+    public class UserController : ApiController
+    {
+        Database1Entities1 de = new Database1Entities1();
+        public List<User> Get()
+        {
+            List<User> User = new List<User>();
+            List<User> SendUser = new List<User>();
+            try {
+             User = rep.getAllUsers();
+            }
+            catch(Exception ex1)
+            
+            {
+                return null;
+                
+            }
+            User user = new User();
+            for (int i = 0; i < User.Count; i++)
+            {
+                user = new User();
+                user.Id = User[i].Id;
+                user.HouseId = User[i].HouseId;
+                user.Name = User[i].Name;
+                user.Password = User[i].Password;
+                user.Status = User[i].Status;
+                user.Type = User[i].Type;
+                user.Age = User[i].Age;
+                user.Gender = User[i].Gender;
+                SendUser.Add(user);
+            }
+
+            return SendUser;
+        }
+
+        [HttpGet]
+        public User Get(string name, string password)
+        {
+            
+            Database1Entities1 db = new Database1Entities1();
+            obj = new User();
+            User user = new User();
+           
+            try
+            {
+                obj = db.Users.First(x => x.Name == name && x.Password == password);
+            }
+            catch (Exception ex)
+            {
+                return null;
+            } user.Id = obj.Id;
+                user.HouseId = obj.HouseId;
+                user.Name = obj.Name;
+                user.Password = obj.Password;
+                user.Status = obj.Status;
+                user.Type = obj.Type;
+                user.Age = obj.Age;
+                user.Gender = obj.Gender;
+              
+               return user;
+        }
+
+        // POST api/<controller>
+        public HttpResponseMessage Post([FromBody]User obj)
+        {
+            if (obj!= null)
+            {
+                if(rep.addUser(obj))
+                {
+                    return new HttpResponseMessage(HttpStatusCode.Created);
+                }
+                else
+                {
+                    return new HttpResponseMessage(HttpStatusCode.BadRequest);
+                }
+            }
+            return new HttpResponseMessage(HttpStatusCode.BadRequest);
+        }
+
+        // PUT api/<controller>/5
+        public void Put(int id, [FromBody]User value)
+        {
+            rep.updateUser(value);
+        }
+
+        // DELETE api/<controller>/5
+        public void Delete(int id)
+        {
+            rep.deleteUser(id);
+        }
+        private User obj;
+        private IRepository rep = new Repository();
+    }
+}

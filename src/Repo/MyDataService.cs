@@ -1,0 +1,8 @@
+using Electroid.Models;
+
+namespace Electroid.Repo
+{
+    public class MyDataService
+    {
+    }
+}
