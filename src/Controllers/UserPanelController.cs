@@ -8,8 +8,6 @@ using System.Data.Entity;
 using System.Security.Claims;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
-using Microsoft.AspNet.Identity.Owin;
-using Microsoft.Owin.Security;
 
 
 namespace Electroid.Controllers

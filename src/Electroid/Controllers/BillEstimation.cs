@@ -162,6 +162,27 @@ namespace Electroid.Controllers
             return deviceString.ToList();
         }
 
+        public List<string> getRoomBill(int houseId, int month, int year)
+        {
+            calculateBill(houseId, month, year);
+            List<DeviceBill> deviceBills = repository.getDeviceBills(houseId, getMonthName(month) + ":" + year);
+            BillType bt = repository.getBillType(getMonthName(month) + ":" + year, houseId);
+            Bill bill = repository.getBill(repository.getHouseById(houseId), bt);
+            List<string> roomDetails = new List<string>();
+            foreach (Room r in repository.getRooms(houseId))
+            {
+                double units = 0, amount = 0;
+                foreach (DeviceBill d in deviceBills.Where(x => x.Device.RoomId == r.Id))
+                {
+                    units += d.UnitsConsumed;
+                    amount += d.Amount;
+                }
+                roomDetails.Add("Room Name:" + r.RoomName + ";Units:" + Math.Round(units, 2, MidpointRounding.AwayFromZero) + ";Amount:" + Math.Round(amount, 2, MidpointRounding.AwayFromZero));
+            }
+            setToNull(bill, houseId, month, year);
+            return roomDetails;
+        }
+
         public void calculateBill(int houseId, int month, int year)
         {
             this.houseId = houseId;
