@@ -12,7 +12,7 @@ RUN=${ELECTROID_RUN:-/tmp/electroid}
 PGPORT=$(grep -o 'Port=[0-9]*' src/Web.config | head -1 | cut -d= -f2)
 PGBIN=$(ls -d /usr/lib/postgresql/*/bin | tail -1)
 mkdir -p "$RUN/log" && chmod 777 "$RUN" "$RUN/log"
-[ -f src/bin/Electroid.dll ] || dotnet build src/Electroid.csproj -v q
+dotnet build src/Electroid.csproj -v q -nologo >"$RUN/log/build.log" || { cat "$RUN/log/build.log"; exit 1; }
 
 # PostgreSQL
 [ "${FRESH_DB:-0}" = 1 ] && rm -rf "$RUN/pg"

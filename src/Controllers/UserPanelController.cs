@@ -171,6 +171,7 @@ namespace Electroid.Controllers
                 try
                 {
                     obj = db.DeviceBills.Where(y => y.Device.RoomId == rooId).ToList();
+                    total = (int)obj.Sum(y => y.UnitsConsumed);
                 }
                 catch (Exception e)
                 {
@@ -219,6 +220,7 @@ namespace Electroid.Controllers
                 try
                 {
                     obj = db.DeviceBills.Where(y => y.Device.RoomId == rooId).ToList();
+                    total = (int)obj.Sum(y => y.UnitsConsumed);
                 }
                 catch (Exception e)
                 {
@@ -269,6 +271,7 @@ namespace Electroid.Controllers
             for (var i = 0; i < app.Count; i++)
             {
                 int h = app[i].Id;
+                unit.Add((int)db.DeviceBills.Where(y => y.Device.ApplianceId == h && y.Device.Room.HouseId == id).ToList().Sum(y => y.UnitsConsumed));
             }
             var houseDevicesData = new System.Web.Helpers.Chart(width: 1000, height: 500, theme: null, themePath: null)
            .AddTitle(text: "Overall Devices Consumption")
@@ -295,6 +298,7 @@ namespace Electroid.Controllers
             for (var i = 0; i < app.Count; i++)
             {
                 int h = app[i].Id;
+                unit.Add((int)db.DeviceBills.Where(y => y.Device.ApplianceId == h && y.Device.Room.HouseId == id).ToList().Sum(y => y.UnitsConsumed));
             }
             List<UserDevicesData> devicedata = new List<UserDevicesData>();
             UserDevicesData obj = new UserDevicesData();

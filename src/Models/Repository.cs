@@ -227,6 +227,7 @@ namespace Electroid.Models
             try
             {
                 de.BillTypes.Add(obj);
+                de.SaveChanges();
                 return true;
             }
             catch (Exception e)
@@ -407,6 +408,7 @@ namespace Electroid.Models
             try
             {
                 de.Bills.Add(obj);
+                de.SaveChanges();
                 return true;
             }
             catch (Exception e)
@@ -447,6 +449,7 @@ namespace Electroid.Models
             try
             {
                 de.OtherTaxes.Add(obj);
+                de.SaveChanges();
                 return true;
             }
             catch (Exception e)
@@ -486,6 +489,7 @@ namespace Electroid.Models
             try
             {
                 de.SlabDetails.Add(obj);
+                de.SaveChanges();
                 return true;
             }
             catch (Exception e)

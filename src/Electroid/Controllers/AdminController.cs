@@ -1190,7 +1190,7 @@ namespace Electroid.Controllers
             for(int i = 0; i < houseIds.Count; i++)
             {
                 obj.houseName = houseIds[i].ToString();
-                obj.untis = 10;
+                obj.untis = (int)dev_bills_data[i];
                 houseData.Add(obj);
                 obj = new HouseAnalysis();
             } 

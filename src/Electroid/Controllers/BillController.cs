@@ -76,7 +76,7 @@ namespace Electroid.Controllers
         // DELETE: api/Bill/5
         public void Delete(int id)
         {
-            rep.deleteBillType(id);
+            rep.deleteBill(id);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace Electroid.Controllers
         // DELETE api/<controller>/5
         public void Delete(int id)
         {
-            rep.deleteBillType(id);
+            rep.deleteSlabDetail(id);
         }
     }
 }
