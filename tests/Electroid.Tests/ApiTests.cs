@@ -1,0 +1,182 @@
+using System.Globalization;
+using System.Net;
+using System.Text.Json;
+
+// Jobs 1 to 16: the Web API as the room devices and the phone app call it.
+public class ApiTests
+{
+    readonly Web web = new Web();
+
+    int Add(string api, object body, string property, string value)
+    {
+        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Post, api, body).StatusCode);
+        return web.Id(api, property, value);
+    }
+
+    // PUT shows in the list; DELETE takes the row out of it.
+    void UpdateAndDelete(string api, int id, object changed, string property, string value)
+    {
+        Assert.True(web.Send(HttpMethod.Put, api + "/" + id, changed).IsSuccessStatusCode);
+        Assert.Equal(id, web.Id(api, property, value));
+        Assert.True(web.Send(HttpMethod.Delete, api + "/" + id).IsSuccessStatusCode);
+        Assert.DoesNotContain(web.Json(api).EnumerateArray(), x => x.GetProperty("Id").GetInt32() == id);
+    }
+
+    string Name(string api, int id, string property = "Name") => web.Json(api + "/" + id).GetProperty(property).GetString();
+
+    int BillType(string month = "March:2020")
+    {
+        string type = Web.Unique("Domestic");
+        return Add("api/BillType", new { Type = type, Area = "North", Month = month }, "Type", type);
+    }
+
+    int House(int billType)
+    {
+        string address = Web.Unique("Street ");
+        return Add("api/House", new { Address = address, PhoneNumber = "555", BillType = billType, HouseSize = 5, ArduinoId = 1 }, "Address", address);
+    }
+
+    int Room(int house, string name) => Add("api/Room", new { HouseId = house, ArduinoId = 1, RoomName = name, IPAddress = "127.0.0.1", RoomId = 1 }, "RoomName", name);
+
+    int Appliance(string name) => Add("api/Appliance", new { Name = name }, "Name", name);
+
+    int Device(int room, int appliance, string name) =>
+        Add("api/Device", new { RoomId = room, ApplianceId = appliance, ArduinoId = 1, Name = name, Status = "Off", Watt = 1000, DeviceId = 1 }, "Name", name);
+
+    [Fact]
+    public void ApplianceJob()
+    {
+        string name = Web.Unique("Fan");
+        int id = Appliance(name);
+        Assert.Equal(name, Name("api/Appliance", id));
+        UpdateAndDelete("api/Appliance", id, new { Id = id, Name = name + "x" }, "Name", name + "x");
+    }
+
+    [Fact]
+    public void HouseJob()
+    {
+        int billType = BillType();
+        int id = House(billType);
+        Assert.Equal(billType, web.Json("api/House/" + id).GetProperty("BillType").GetInt32());
+        UpdateAndDelete("api/House", id, new { Id = id, Address = "Moved " + id, PhoneNumber = "1", BillType = billType, HouseSize = 2, ArduinoId = 1 }, "Address", "Moved " + id);
+    }
+
+    [Fact]
+    public void RoomJob()
+    {
+        int house = House(BillType());
+        string name = Web.Unique("Hall");
+        int id = Room(house, name);
+        Assert.Equal(name, web.Json("api/Room/" + house).EnumerateArray().Single().GetProperty("RoomName").GetString());
+        UpdateAndDelete("api/Room", id, new { Id = id, HouseId = house, ArduinoId = 2, RoomName = name + "x", IPAddress = "127.0.0.1", RoomId = 1 }, "RoomName", name + "x");
+    }
+
+    [Fact]
+    public void DeviceJob()
+    {
+        int room = Room(House(BillType()), Web.Unique("Hall"));
+        int appliance = Appliance(Web.Unique("Light"));
+        string name = Web.Unique("Lamp");
+        int id = Device(room, appliance, name);
+        Assert.Equal(name, web.Json("api/Device/" + room).EnumerateArray().Single().GetProperty("Name").GetString());
+        UpdateAndDelete("api/Device", id, new { Id = id, RoomId = room, ApplianceId = appliance, ArduinoId = 1, Name = name + "x", Status = "On", Watt = 60, DeviceId = 1 }, "Name", name + "x");
+    }
+
+    [Fact]
+    public void UserJobAndLogin()
+    {
+        string name = Web.Unique("user");
+        int id = Add("api/User", new { Name = name, Password = "pw", Status = "Active", Type = "User", Age = 30, Gender = "M" }, "Name", name);
+        Assert.Equal(id, web.Json($"api/User?name={name}&password=pw").GetProperty("Id").GetInt32());
+        Assert.Equal("null", web.Get($"api/User?name={name}&password=wrong"));
+        UpdateAndDelete("api/User", id, new { Id = id, Name = name + "x", Password = "pw", Status = "Active", Type = "Admin", Age = 31, Gender = "M" }, "Name", name + "x");
+    }
+
+    [Fact]
+    public void BillTypeJob()
+    {
+        int id = BillType();
+        Assert.Equal("North", Name("api/BillType", id, "Area"));
+        UpdateAndDelete("api/BillType", id, new { Id = id, Type = "Commercial" + id, Area = "South", Month = "April:2020" }, "Type", "Commercial" + id);
+    }
+
+    [Fact]
+    public void BillTypeDetailJobs()
+    {
+        int billType = BillType();
+        int slab = Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 7777, Charges = 4.5 }, "EndingLimit", "7777");
+        Assert.Equal(4.5, web.Json("api/SlabDetail/" + slab).GetProperty("Charges").GetDouble());
+        UpdateAndDelete("api/SlabDetail", slab, new { Id = slab, BillTypeId = billType, StartingLimit = 0, EndingLimit = 7778, Charges = 5 }, "EndingLimit", "7778");
+
+        string tax = Web.Unique("GST");
+        int taxation = Add("api/TaxationDetail", new { Name = tax, Percentage = 0.17, BillTypeId = billType }, "Name", tax);
+        Assert.Equal(tax, Name("api/TaxationDetail", taxation));
+        UpdateAndDelete("api/TaxationDetail", taxation, new { Id = taxation, Name = tax + "x", Percentage = 0.1, BillTypeId = billType }, "Name", tax + "x");
+
+        string other = Web.Unique("TV fee");
+        int otherTax = Add("api/OtherTax", new { Name = other, Amount = 35, BillTypeId = billType }, "Name", other);
+        Assert.Equal(other, Name("api/OtherTax", otherTax));
+        UpdateAndDelete("api/OtherTax", otherTax, new { Id = otherTax, Name = other + "x", Amount = 40, BillTypeId = billType }, "Name", other + "x");
+        Assert.Equal("North", Name("api/BillType", billType, "Area"));
+    }
+
+    [Fact]
+    public void BillAndDeviceBillJobs()
+    {
+        int billType = BillType();
+        int house = House(billType);
+        int device = Device(Room(house, "Hall"), Appliance(Web.Unique("Iron")), Web.Unique("Iron"));
+        string month = Web.Unique("May:");
+        int bill = Add("api/Bill", new { BillingMonth = month, HouseId = house, BillingTypeId = billType, Amount = 120 }, "BillingMonth", month);
+        Assert.Equal(month, Name("api/Bill", bill, "BillingMonth"));
+
+        int deviceBill = Add("api/DeviceBill", new { UnitsConsumed = 12.5, DeviceId = device, BillId = bill, Amount = 61 }, "DeviceId", device.ToString());
+        Assert.Equal(12.5, web.Json("api/DeviceBill/" + deviceBill).GetProperty("UnitsConsumed").GetDouble());
+        UpdateAndDelete("api/DeviceBill", deviceBill, new { Id = deviceBill, UnitsConsumed = 3, DeviceId = device, BillId = bill, Amount = 9 }, "Amount", "9");
+
+        UpdateAndDelete("api/Bill", bill, new { Id = bill, BillingMonth = month + "x", HouseId = house, BillingTypeId = billType, Amount = 99 }, "BillingMonth", month + "x");
+        Assert.Equal("North", Name("api/BillType", billType, "Area"));
+    }
+
+    [Fact]
+    public void DeviceStatusJob()
+    {
+        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, "api/DeviceStatus?value=7101;2021-01-05 10:00;2021-01-05 12:00;1;1;1").StatusCode);
+        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Post, "api/DeviceStatus?value=7102;2021-01-05 10:00;2021-01-05 13:00;1;1;1").StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, web.Send(HttpMethod.Get, "api/DeviceStatus?value=7103;not a time").StatusCode);
+        int id = web.Id("api/DeviceStatus", "NonPrimaryDeviceId", "7101");
+        Assert.Equal(1, web.Json("api/DeviceStatus").EnumerateArray().Count(x => x.GetProperty("NonPrimaryDeviceId").GetInt32() == 7102));
+        UpdateAndDelete("api/DeviceStatus", id, new { Id = id, NonPrimaryDeviceId = 7104, StartingTime = "2021-01-05T10:00:00", EndingTime = "2021-01-05T11:00:00", UserId = 1, HouseId = 1, RoomId = 1 }, "NonPrimaryDeviceId", "7104");
+    }
+
+    // Jobs 13 to 16 on one house, worked out by hand from BillEstimation's formulas:
+    // a 1000 W device on for 2 hours is 2 units; at 5 a unit (slab 0-1000) that is 5 + 10 = 15,
+    // then taxation 10% of 15 and an other tax of 10 make the bill 26.5.
+    [Fact]
+    public void BillEstimationJobs()
+    {
+        DateTime now = DateTime.Now;
+        string month = new DateTime(2000, now.Month, 1).ToString("MMMM", CultureInfo.InvariantCulture).Replace("February", "Feburary") + ":" + now.Year;
+        int billType = BillType(month);
+        Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 1000, Charges = 5 }, "BillTypeId", billType.ToString());
+        Add("api/TaxationDetail", new { Name = "tax", Percentage = 0.1, BillTypeId = billType }, "BillTypeId", billType.ToString());
+        Add("api/OtherTax", new { Name = "fee", Amount = 10, BillTypeId = billType }, "BillTypeId", billType.ToString());
+        int house = House(billType);
+        string room = Web.Unique("Hall"), device = Web.Unique("Lamp");
+        Device(Room(house, room), Appliance(Web.Unique("Light")), device);
+        string start = new DateTime(now.Year, now.Month, 1).ToString("yyyy-MM-dd");
+        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, $"api/DeviceStatus?value=1;{start} 00:00;{start} 02:00;1;{house};1").StatusCode);
+        string query = $"?houseId={house}&monthNo={now.Month}&yearNo={now.Year}";
+
+        string[] estimate = JsonSerializer.Deserialize<string>(web.Get("api/BillEstimation" + query)).Split(';');
+        Assert.Equal(new[] { "Current Units:2", "Current Amount :26.5" }, estimate.Take(2));
+        double expectedUnits = 2.0 / now.Day * DateTime.DaysInMonth(now.Year, now.Month);
+        Assert.Equal(expectedUnits, double.Parse(estimate[2].Split(':')[1], CultureInfo.InvariantCulture), 2);
+        Assert.Equal(2.1 * 5 * expectedUnits + 10, double.Parse(estimate[3].Split(':')[1], CultureInfo.InvariantCulture), 1);
+        Assert.Equal("Total Units:0;Bill:0", JsonSerializer.Deserialize<string>(web.Get($"api/BillEstimation?houseId={house}&monthNo={now.Month % 12 + 1}&yearNo=1999")));
+
+        Assert.Equal(new[] { $"Device Name :{device};Amount :15;Units :2;Room :{room}" }, JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceDetails" + query)));
+        Assert.Equal(new[] { $"Room Name:{room};Units:2;Amount:15" }, JsonSerializer.Deserialize<string[]>(web.Get("api/RoomDetail" + query)));
+        Assert.Contains($"Device Name:{device};Units:1", JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceAnalysis" + query)));
+    }
+}
