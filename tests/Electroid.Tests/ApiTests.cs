@@ -125,7 +125,7 @@ public class ApiTests
     {
         int billType = BillType();
         int house = House(billType);
-        int device = Device(Room(house, "Hall"), Appliance(Web.Unique("Iron")), Web.Unique("Iron"));
+        int device = Device(Room(house, Web.Unique("Hall")), Appliance(Web.Unique("Iron")), Web.Unique("Iron"));
         string month = Web.Unique("May:");
         int bill = Add("api/Bill", new { BillingMonth = month, HouseId = house, BillingTypeId = billType, Amount = 120 }, "BillingMonth", month);
         Assert.Equal(month, Name("api/Bill", bill, "BillingMonth"));
