@@ -132,7 +132,7 @@ public class ApiTests
 
         int deviceBill = Add("api/DeviceBill", new { UnitsConsumed = 12.5, DeviceId = device, BillId = bill, Amount = 61 }, "DeviceId", device.ToString());
         Assert.Equal(12.5, web.Json("api/DeviceBill/" + deviceBill).GetProperty("UnitsConsumed").GetDouble());
-        UpdateAndDelete("api/DeviceBill", deviceBill, new { Id = deviceBill, UnitsConsumed = 3, DeviceId = device, BillId = bill, Amount = 9 }, "Amount", "9");
+        UpdateAndDelete("api/DeviceBill", deviceBill, new { Id = deviceBill, UnitsConsumed = 3, DeviceId = device, BillId = bill, Amount = 9.25 }, "Amount", "9.25");
 
         UpdateAndDelete("api/Bill", bill, new { Id = bill, BillingMonth = month + "x", HouseId = house, BillingTypeId = billType, Amount = 99 }, "BillingMonth", month + "x");
         Assert.Equal("North", Name("api/BillType", billType, "Area"));
@@ -141,12 +141,13 @@ public class ApiTests
     [Fact]
     public void DeviceStatusJob()
     {
-        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, "api/DeviceStatus?value=7101;2021-01-05 10:00;2021-01-05 12:00;1;1;1").StatusCode);
-        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Post, "api/DeviceStatus?value=7102;2021-01-05 10:00;2021-01-05 13:00;1;1;1").StatusCode);
-        Assert.Equal(HttpStatusCode.BadRequest, web.Send(HttpMethod.Get, "api/DeviceStatus?value=7103;not a time").StatusCode);
-        int id = web.Id("api/DeviceStatus", "NonPrimaryDeviceId", "7101");
-        Assert.Equal(1, web.Json("api/DeviceStatus").EnumerateArray().Count(x => x.GetProperty("NonPrimaryDeviceId").GetInt32() == 7102));
-        UpdateAndDelete("api/DeviceStatus", id, new { Id = id, NonPrimaryDeviceId = 7104, StartingTime = "2021-01-05T10:00:00", EndingTime = "2021-01-05T11:00:00", UserId = 1, HouseId = 1, RoomId = 1 }, "NonPrimaryDeviceId", "7104");
+        int n = Random.Shared.Next(10000, 99999) * 10;
+        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, $"api/DeviceStatus?value={n + 1};2021-01-05 10:00;2021-01-05 12:00;1;1;1").StatusCode);
+        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Post, $"api/DeviceStatus?value={n + 2};2021-01-05 10:00;2021-01-05 13:00;1;1;1").StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, web.Send(HttpMethod.Get, $"api/DeviceStatus?value={n + 3};not a time").StatusCode);
+        int id = web.Id("api/DeviceStatus", "NonPrimaryDeviceId", (n + 1).ToString());
+        Assert.Equal(1, web.Json("api/DeviceStatus").EnumerateArray().Count(x => x.GetProperty("NonPrimaryDeviceId").GetInt32() == n + 2));
+        UpdateAndDelete("api/DeviceStatus", id, new { Id = id, NonPrimaryDeviceId = n + 4, StartingTime = "2021-01-05T10:00:00", EndingTime = "2021-01-05T11:00:00", UserId = 1, HouseId = 1, RoomId = 1 }, "NonPrimaryDeviceId", (n + 4).ToString());
     }
 
     // Jobs 13 to 16 on one house, worked out by hand from BillEstimation's formulas:

@@ -1,0 +1,261 @@
+using System.Buffers.Binary;
+using System.Net;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+
+// The web pages of the master admin and of house users (PLAN.md jobs 18-30), through the running program.
+public class PortalTests
+{
+    record Place(int BillType, int House, int Room, int Appliance, int Device, int Bill, string Name);
+
+    // A bill type with a house, its room (RoomName Name+"r") holding a device (Name+"d") of a new appliance (Name+"a"),
+    // a bill, and, when units > 0, a device bill of those units; all made through the API.
+    static Place Make(Web w, double units = 0)
+    {
+        string n = Web.Unique("p");
+        Add(w, "api/BillType", new { Type = n, Area = "North", Month = "January" });
+        int bt = w.Id("api/BillType", "Type", n);
+        Add(w, "api/House", new { Address = n, PhoneNumber = "555", BillType = bt, HouseSize = 3, ArduinoId = 1 });
+        int h = w.Id("api/House", "Address", n);
+        Add(w, "api/Appliance", new { Name = n + "a" });
+        int a = w.Id("api/Appliance", "Name", n + "a");
+        Add(w, "api/Room", new { HouseId = h, RoomName = n + "r", RoomId = 1, ArduinoId = 1, IPAddress = "10.0.0.1" });
+        int r = w.Id("api/Room/" + h, "RoomName", n + "r");
+        Add(w, "api/Device", new { RoomId = r, ApplianceId = a, Name = n + "d", Status = "On", Watt = 100, DeviceId = 1, ArduinoId = 1 });
+        int d = w.Id("api/Device/" + r, "Name", n + "d");
+        Add(w, "api/Bill", new { BillingMonth = "January", HouseId = h, BillingTypeId = bt, Amount = 0 });
+        int b = w.Id("api/Bill", "HouseId", h.ToString());
+        if (units > 0) Add(w, "api/DeviceBill", new { DeviceId = d, BillId = b, UnitsConsumed = units, Amount = 10 * units });
+        return new Place(bt, h, r, a, d, b, n);
+    }
+
+    static void Add(Web w, string path, object json) => Assert.True(w.Send(HttpMethod.Post, path, json).IsSuccessStatusCode, path);
+
+    static Dictionary<string, string> F(string fields) => fields.Split('&').Select(f => f.Split('=', 2)).ToDictionary(f => f[0], f => f[1]);
+
+    // Adds a user of the type (of the house) through the API and signs in as it; lands on its rooms.
+    static (Web, int) SignInUser(string type, int? house)
+    {
+        var w = new Web();
+        string n = Web.Unique("user");
+        Add(w, "api/User", new { Name = n, Password = "pw", Type = type, Status = "Active", Age = 30, Gender = "M", HouseId = house });
+        Assert.Contains("Rooms of " + n, w.Post("Admin/LoginCheck", F($"Name={n}&Password=pw")));
+        return (w, w.Id("api/User", "Name", n));
+    }
+
+    // Fills in the page's form as a browser does (inputs' values, selects' chosen or first options),
+    // changes the named fields, which must be in the form, and posts it to its action; answers the landed page.
+    static string Submit(Web w, string page, string changes)
+    {
+        var form = Regex.Matches(page, "<input(?: type=\"\\w+\")? name=\"(\\w+)\"(?: value=\"([^\"]*)\")?")
+            .ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+        foreach (Match s in Regex.Matches(page, "<select name=\"(\\w+)\">(.*?)</select>"))
+            form[s.Groups[1].Value] = Regex.Matches(s.Groups[2].Value, "<option(?: value=\"([^\"]*)\")?( selected)?[^>]*>([^<]*)")
+                .OrderBy(o => o.Groups[2].Success ? 0 : 1).Select(o => o.Groups[o.Groups[1].Success ? 1 : 3].Value).FirstOrDefault() ?? "";
+        foreach (var c in F(changes)) { Assert.True(form.ContainsKey(c.Key), c.Key); form[c.Key] = c.Value; }
+        return w.Post(Regex.Match(page, "<form method=\"post\" action=\"([^\"]+)\"").Groups[1].Value, form);
+    }
+
+    static void Png(byte[] png, int width, int height)
+    {
+        Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(png, 1, 3));
+        Assert.Equal((width, height), (BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16)), BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20))));
+    }
+
+    // The number field of the one row of a JSON list whose key field is the name.
+    static int Value(JsonElement list, string key, string name, string field) =>
+        list.EnumerateArray().Single(x => x.GetProperty(key).GetString() == name).GetProperty(field).GetInt32();
+
+    [Fact] // 18
+    public void SignInLeadsEachTypeToItsPagesAndLogoutEndsTheSession()
+    {
+        var w = new Web();
+        Assert.Contains("action=\"/Admin/LoginCheck\"", w.Get("Admin/Login"));
+        w.SignIn();
+        var (admin, id) = SignInUser("Admin", null);
+        Assert.Contains("Home electricity", admin.Get("UserPanel/logout"));
+        Assert.Contains("Home electricity", admin.Get("UserPanel/roomsView/" + id));
+    }
+
+    [Fact] // 18, 17-30
+    public void WrongLoginShowsTheFormAgainAndPagesWithoutSessionLeadHome()
+    {
+        var w = new Web();
+        string page = w.Post("Admin/LoginCheck", F("Name=nobody&Password=wrong"));
+        Assert.Contains("Not Valid User", page);
+        Assert.Contains("action=\"/Admin/LoginCheck\"", page);
+        foreach (string path in new[] { "Admin/viewInfo", "Admin/viewUsers", "UserPanel/roomsView/1", "UserPanel/roomGraph" })
+            Assert.Contains("Home electricity", w.Get(path));
+    }
+
+    [Fact] // 19
+    public void MasterAdminAddsViewsUpdatesAndDeletesAHouse()
+    {
+        var w = new Web();
+        w.SignIn();
+        var p = Make(w);
+        string a = Web.Unique("street");
+        Assert.Contains(a, Submit(w, w.Get("Admin/enterHouse"), $"Address={a}&PhoneNumber=555&BillType={p.BillType}&HouseSize=4&ArduinoId=9"));
+        int h = w.Id("api/House", "Address", a);
+        Assert.Contains($"/Admin/addRoom/{h}\"", w.Get("Admin/viewHouse/" + h));
+        Assert.Contains($"<td>{a}b</td><td>555</td><td>{p.BillType}</td><td>4</td><td>9</td>", Submit(w, w.Get("Admin/updateHouse/" + h), $"Address={a}b"));
+        Assert.DoesNotContain(a, w.Get("Admin/deleteHouse/" + h));
+    }
+
+    [Fact] // 20
+    public void MasterAdminAddsUpdatesChecksAndDeletesAUser()
+    {
+        var w = new Web();
+        w.SignIn();
+        var p = Make(w);
+        string n = Web.Unique("user");
+        Submit(w, w.Get("Admin/addUser"), $"Name={n}&Password=pw&Status=Active&Type=User&Age=20&Gender=M&HouseId={p.House}");
+        Assert.Contains($"<td>{n}</td>", w.Get("Admin/viewUsers"));
+        int id = w.Id("api/User", "Name", n);
+        Assert.Contains($"<td>{n}b</td><td>User</td><td>Active</td><td>{p.House}</td><td>21</td><td>M</td>", Submit(w, w.Get("Admin/updateUser/" + id), $"Name={n}b&Age=21"));
+        Assert.Equal("true", w.Get($"Admin/CheckUserEmail?UserName={n}b"));
+        Assert.Equal("false", w.Get($"Admin/CheckUserEmail?UserName={n}"));
+        Assert.DoesNotContain(n, w.Get("Admin/deleteUser/" + id));
+    }
+
+    [Fact] // 21
+    public void MasterAdminUpdatesOwnProfile()
+    {
+        var w = new Web();
+        int id = w.SignIn();
+        Assert.Contains($"/Admin/viewMasterAdminProfile/{id}\"", w.Get("Admin/viewInfo"));
+        Assert.Contains($"/Admin/updateMasterAdmin/{id}\"", w.Get("Admin/viewMasterAdminProfile/" + id));
+        string n = Web.Unique("boss");
+        Assert.Contains($"<h1>{n}</h1><p>MasterAdmin, status Active, age 41", Submit(w, w.Get("Admin/updateMasterAdmin/" + id), $"Name={n}&Age=41"));
+        Assert.Contains("enterHouse", new Web().Post("Admin/LoginCheck", F($"Name={n}&Password=pw")));
+    }
+
+    [Fact] // 22
+    public void MasterAdminAddsViewsUpdatesAndDeletesARoom()
+    {
+        var w = new Web();
+        w.SignIn();
+        var p = Make(w);
+        string add = w.Get($"Admin/addRoom/{p.House}"), n = Web.Unique("room");
+        Assert.Contains($"value=\"{p.House}\" selected=\"selected\"", add);
+        Assert.Contains(n, Submit(w, add, $"RoomName={n}&RoomId=2&ArduinoId=3&IPAddress=10.0.0.2"));
+        int r = w.Id($"api/Room/{p.House}", "RoomName", n);
+        Assert.Contains($"/Admin/addDevice/{r}\"", w.Get($"Admin/viewRoom/{r}"));
+        Assert.Contains($"<td>{n}b</td><td>2</td><td>3</td><td>10.0.0.2</td>", Submit(w, w.Get($"Admin/updateRoom/{r}"), $"RoomName={n}b"));
+        Assert.DoesNotContain(n, w.Get($"Admin/deleteRoom/{r}"));
+    }
+
+    [Fact] // 23
+    public void MasterAdminAddsViewsUpdatesAndDeletesADevice()
+    {
+        var w = new Web();
+        w.SignIn();
+        var p = Make(w);
+        string add = w.Get($"Admin/addDevice/{p.Room}"), n = Web.Unique("lamp");
+        Assert.Contains($"value=\"{p.Room}\" selected=\"selected\"", add);
+        Assert.Contains(n, Submit(w, add, $"ApplianceId={p.Appliance}&Name={n}&DeviceId=2&ArduinoId=3&Status=Off&Watt=60"));
+        int d = w.Id($"api/Device/{p.Room}", "Name", n);
+        Assert.Contains(p.Name + "a", w.Get($"Admin/viewDevice/{d}"));
+        string update = w.Get($"Admin/updateDevice/{d}");
+        Assert.Contains($"value=\"{p.Appliance}\" selected=\"selected\"", update);
+        Assert.Contains($"<td>{n}b</td><td>2</td><td>{p.Appliance}</td><td>3</td><td>Off</td><td>60</td>", Submit(w, update, $"Name={n}b"));
+        w.Get($"Admin/deleteDevice/{d}");
+        Assert.DoesNotContain(n, w.Get($"Admin/viewRoom/{p.Room}"));
+    }
+
+    [Fact] // 24
+    public void MasterAdminAddsUpdatesAndDeletesAnAppliance()
+    {
+        var w = new Web();
+        w.SignIn();
+        string n = Web.Unique("fan");
+        Assert.Contains(n, Submit(w, w.Get("Admin/addAppliance"), "Name=" + n));
+        int a = w.Id("api/Appliance", "Name", n);
+        Assert.Contains($"<td>{n}b</td>", Submit(w, w.Get($"Admin/updateAppliance/{a}"), $"Name={n}b"));
+        Assert.DoesNotContain(n, w.Get($"Admin/deleteAppliance/{a}"));
+    }
+
+    [Fact] // 25
+    public void MasterAdminAddsViewsUpdatesAndDeletesATaxationDetail()
+    {
+        var w = new Web();
+        w.SignIn();
+        var p = Make(w);
+        string n = Web.Unique("gst");
+        Assert.Contains(n, Submit(w, w.Get("Admin/addTaxationDetail"), $"Name={n}&Percentage=5&BillTypeId={p.BillType}"));
+        int t = w.Id("api/TaxationDetail", "Name", n);
+        Assert.Contains($"5 % on bill type {p.BillType}", w.Get($"Admin/viewTaxationDetail/{t}"));
+        Assert.Contains($"<td>{n}</td><td>7</td><td>{p.BillType}</td>", Submit(w, w.Get($"Admin/updateTaxationDetail/{t}"), "Percentage=7"));
+        Assert.DoesNotContain(n, w.Get($"Admin/deleteTaxationDetail/{t}"));
+    }
+
+    [Fact] // 26
+    public void MasterAdminAddsADeviceBillAndADeviceStatus()
+    {
+        var w = new Web();
+        int id = w.SignIn();
+        var p = Make(w);
+        Submit(w, w.Get("Admin/addDeviceBill"), $"DeviceId={p.Device}&BillId={p.Bill}&UnitsConsumed=12&Amount=120");
+        Assert.Contains($"<td>{p.Bill}</td><td>12</td><td>120</td>", w.Get($"Admin/viewDevice/{p.Device}"));
+        Submit(w, w.Get("Admin/addDeviceStatus"), $"NonPrimaryDeviceId=1&StartingTime=2024-01-05 10:00&EndingTime=2024-01-05 12:00&UserId={id}&HouseId={p.House}&RoomId=1");
+        Assert.Matches($"10:00[^<]*</td><td>[^<]*12:00[^<]*</td><td>{id}</td><td>{p.House}</td><td>1</td>", w.Get("Admin/viewAllDevicesStatus"));
+    }
+
+    [Fact] // 27
+    public void AdminAnalysisChartsTheUnitsOfEachApplianceAndHouse()
+    {
+        var w = new Web();
+        w.SignIn();
+        var p = Make(w, 7);
+        Assert.Contains("src=\"/Admin/makeGraph\"", w.Get("Admin/graphs"));
+        Assert.Contains("src=\"/Admin/houseGraph\"", w.Get("Admin/houseAnalysis"));
+        string chart = w.Get($"Admin/showChart?HouseId={p.House}");
+        Assert.Contains($"src=\"/UserPanel/roomAnalysis/{p.House}\"", chart);
+        Assert.Contains($"src=\"/UserPanel/devicesAnalysis/{p.House}\"", chart);
+        Png(w.Bytes("Admin/makeGraph"), 600, 400);
+        Png(w.Bytes("Admin/houseGraph"), 1000, 500);
+        Assert.Equal(7, Value(w.Json("Admin/devicesAnalysisGraph"), "applianceName", p.Name + "a", "deviceBill"));
+        // houseAnalysisGraph keeps the first two houses: each shows the units of its devices' bills.
+        var rooms = w.Json("api/Room").EnumerateArray().ToDictionary(r => r.GetProperty("Id").GetInt32(), r => r.GetProperty("HouseId").GetInt32());
+        var houseOf = w.Json("api/Device").EnumerateArray().ToDictionary(d => d.GetProperty("Id").GetInt32(), d => rooms[d.GetProperty("RoomId").GetInt32()].ToString());
+        var bills = w.Json("api/DeviceBill").EnumerateArray().ToList();
+        foreach (var h in w.Json("Admin/houseAnalysisGraph").EnumerateArray())
+            Assert.Equal((int)bills.Where(b => houseOf[b.GetProperty("DeviceId").GetInt32()] == h.GetProperty("houseName").GetString()).Sum(b => b.GetProperty("UnitsConsumed").GetDouble()), h.GetProperty("untis").GetInt32());
+    }
+
+    [Fact] // 28
+    public void UserWalksFromRoomsToDevicesToDeviceBills()
+    {
+        var p = Make(new Web(), 7);
+        var (w, id) = SignInUser("User", p.House);
+        string rooms = w.Get($"UserPanel/roomsView/{id}");
+        Assert.Contains($"/UserPanel/devicesView/{p.Room}\">{p.Name}r<", rooms);
+        Assert.Contains($"/UserPanel/viewProfile/{id}\"", rooms);
+        Assert.Contains($"/UserPanel/deviceInfo/{p.Device}\">{p.Name}d<", w.Get($"UserPanel/devicesView/{p.Room}"));
+        string info = w.Get($"UserPanel/deviceInfo/{p.Device}");
+        Assert.Contains(p.Name + "a", info);
+        Assert.Contains($"<td>{p.Bill}</td><td>7</td><td>70</td>", info);
+    }
+
+    [Fact] // 29
+    public void UserUpdatesOwnProfile()
+    {
+        var p = Make(new Web());
+        var (w, id) = SignInUser("User", p.House);
+        Assert.Contains($"/UserPanel/updateUserInfo/{id}\"", w.Get($"UserPanel/viewProfile/{id}"));
+        Assert.Contains($"<p>User, house {p.House}, status Active, age 33, gender F</p>", Submit(w, w.Get($"UserPanel/updateUserInfo/{id}"), "Age=33&Gender=F"));
+    }
+
+    [Fact] // 30
+    public void UserAnalysisChartsTheUnitsOfEachRoomAndAppliance()
+    {
+        var p = Make(new Web(), 7);
+        var (w, _) = SignInUser("User", p.House);
+        Assert.Contains($"src=\"/UserPanel/roomAnalysis/{p.House}\"", w.Get("UserPanel/roomGraph"));
+        Assert.Contains($"src=\"/UserPanel/devicesAnalysis/{p.House}\"", w.Get("UserPanel/devicesGraph"));
+        Png(w.Bytes($"UserPanel/roomAnalysis/{p.House}"), 1000, 400);
+        Png(w.Bytes($"UserPanel/devicesAnalysis/{p.House}"), 1000, 500);
+        Assert.Equal(7, Value(w.Json($"UserPanel/pieChart/{p.House}"), "RoomName", p.Name + "r", "Units"));
+        Assert.Equal(7, Value(w.Json($"UserPanel/columnChart/{p.House}"), "applianceName", p.Name + "a", "deviceBill"));
+    }
+}
