@@ -7,12 +7,6 @@ public class ApiTests
 {
     readonly Web web = new Web();
 
-    int Add(string api, object body, string property, string value)
-    {
-        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Post, api, body).StatusCode);
-        return web.Id(api, property, value);
-    }
-
     // PUT shows in the list; DELETE takes the row out of it.
     void UpdateAndDelete(string api, int id, object changed, string property, string value)
     {
@@ -27,21 +21,21 @@ public class ApiTests
     int BillType(string month = "March:2020")
     {
         string type = Web.Unique("Domestic");
-        return Add("api/BillType", new { Type = type, Area = "North", Month = month }, "Type", type);
+        return web.Add("api/BillType", new { Type = type, Area = "North", Month = month }, "Type", type);
     }
 
     int House(int billType)
     {
         string address = Web.Unique("Street ");
-        return Add("api/House", new { Address = address, PhoneNumber = "555", BillType = billType, HouseSize = 5, ArduinoId = 1 }, "Address", address);
+        return web.Add("api/House", new { Address = address, PhoneNumber = "555", BillType = billType, HouseSize = 5, ArduinoId = 1 }, "Address", address);
     }
 
-    int Room(int house, string name) => Add("api/Room", new { HouseId = house, ArduinoId = 1, RoomName = name, IPAddress = "127.0.0.1", RoomId = 1 }, "RoomName", name);
+    int Room(int house, string name) => web.Add("api/Room", new { HouseId = house, ArduinoId = 1, RoomName = name, IPAddress = "127.0.0.1", RoomId = 1 }, "RoomName", name);
 
-    int Appliance(string name) => Add("api/Appliance", new { Name = name }, "Name", name);
+    int Appliance(string name) => web.Add("api/Appliance", new { Name = name }, "Name", name);
 
     int Device(int room, int appliance, string name) =>
-        Add("api/Device", new { RoomId = room, ApplianceId = appliance, ArduinoId = 1, Name = name, Status = "Off", Watt = 1000, DeviceId = 1 }, "Name", name);
+        web.Add("api/Device", new { RoomId = room, ApplianceId = appliance, ArduinoId = 1, Name = name, Status = "Off", Watt = 1000, DeviceId = 1 }, "Name", name);
 
     [Fact]
     public void ApplianceJob()
@@ -86,7 +80,7 @@ public class ApiTests
     public void UserJobAndLogin()
     {
         string name = Web.Unique("user");
-        int id = Add("api/User", new { Name = name, Password = "pw", Status = "Active", Type = "User", Age = 30, Gender = "M" }, "Name", name);
+        int id = web.Add("api/User", new { Name = name, Password = "pw", Status = "Active", Type = "User", Age = 30, Gender = "M" }, "Name", name);
         Assert.Equal(id, web.Json($"api/User?name={name}&password=pw").GetProperty("Id").GetInt32());
         Assert.Equal("null", web.Get($"api/User?name={name}&password=wrong"));
         UpdateAndDelete("api/User", id, new { Id = id, Name = name + "x", Password = "pw", Status = "Active", Type = "Admin", Age = 31, Gender = "M" }, "Name", name + "x");
@@ -104,17 +98,17 @@ public class ApiTests
     public void BillTypeDetailJobs()
     {
         int billType = BillType();
-        int slab = Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 7777, Charges = 4.5 }, "EndingLimit", "7777");
+        int slab = web.Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 7777, Charges = 4.5 }, "EndingLimit", "7777");
         Assert.Equal(4.5, web.Json("api/SlabDetail/" + slab).GetProperty("Charges").GetDouble());
         UpdateAndDelete("api/SlabDetail", slab, new { Id = slab, BillTypeId = billType, StartingLimit = 0, EndingLimit = 7778, Charges = 5 }, "EndingLimit", "7778");
 
         string tax = Web.Unique("GST");
-        int taxation = Add("api/TaxationDetail", new { Name = tax, Percentage = 0.17, BillTypeId = billType }, "Name", tax);
+        int taxation = web.Add("api/TaxationDetail", new { Name = tax, Percentage = 0.17, BillTypeId = billType }, "Name", tax);
         Assert.Equal(tax, Name("api/TaxationDetail", taxation));
         UpdateAndDelete("api/TaxationDetail", taxation, new { Id = taxation, Name = tax + "x", Percentage = 0.1, BillTypeId = billType }, "Name", tax + "x");
 
         string other = Web.Unique("TV fee");
-        int otherTax = Add("api/OtherTax", new { Name = other, Amount = 35, BillTypeId = billType }, "Name", other);
+        int otherTax = web.Add("api/OtherTax", new { Name = other, Amount = 35, BillTypeId = billType }, "Name", other);
         Assert.Equal(other, Name("api/OtherTax", otherTax));
         UpdateAndDelete("api/OtherTax", otherTax, new { Id = otherTax, Name = other + "x", Amount = 40, BillTypeId = billType }, "Name", other + "x");
         Assert.Equal("North", Name("api/BillType", billType, "Area"));
@@ -127,10 +121,10 @@ public class ApiTests
         int house = House(billType);
         int device = Device(Room(house, Web.Unique("Hall")), Appliance(Web.Unique("Iron")), Web.Unique("Iron"));
         string month = Web.Unique("May:");
-        int bill = Add("api/Bill", new { BillingMonth = month, HouseId = house, BillingTypeId = billType, Amount = 120 }, "BillingMonth", month);
+        int bill = web.Add("api/Bill", new { BillingMonth = month, HouseId = house, BillingTypeId = billType, Amount = 120 }, "BillingMonth", month);
         Assert.Equal(month, Name("api/Bill", bill, "BillingMonth"));
 
-        int deviceBill = Add("api/DeviceBill", new { UnitsConsumed = 12.5, DeviceId = device, BillId = bill, Amount = 61 }, "DeviceId", device.ToString());
+        int deviceBill = web.Add("api/DeviceBill", new { UnitsConsumed = 12.5, DeviceId = device, BillId = bill, Amount = 61 }, "DeviceId", device.ToString());
         Assert.Equal(12.5, web.Json("api/DeviceBill/" + deviceBill).GetProperty("UnitsConsumed").GetDouble());
         UpdateAndDelete("api/DeviceBill", deviceBill, new { Id = deviceBill, UnitsConsumed = 3, DeviceId = device, BillId = bill, Amount = 9.25 }, "Amount", "9.25");
 
@@ -159,9 +153,9 @@ public class ApiTests
         DateTime now = DateTime.Now;
         string month = new DateTime(2000, now.Month, 1).ToString("MMMM", CultureInfo.InvariantCulture).Replace("February", "Feburary") + ":" + now.Year;
         int billType = BillType(month);
-        Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 1000, Charges = 5 }, "BillTypeId", billType.ToString());
-        Add("api/TaxationDetail", new { Name = "tax", Percentage = 0.1, BillTypeId = billType }, "BillTypeId", billType.ToString());
-        Add("api/OtherTax", new { Name = "fee", Amount = 10, BillTypeId = billType }, "BillTypeId", billType.ToString());
+        web.Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 1000, Charges = 5 }, "BillTypeId", billType.ToString());
+        web.Add("api/TaxationDetail", new { Name = "tax", Percentage = 0.1, BillTypeId = billType }, "BillTypeId", billType.ToString());
+        web.Add("api/OtherTax", new { Name = "fee", Amount = 10, BillTypeId = billType }, "BillTypeId", billType.ToString());
         int house = House(billType);
         string room = Web.Unique("Hall"), device = Web.Unique("Lamp");
         Device(Room(house, room), Appliance(Web.Unique("Light")), device);

@@ -13,34 +13,22 @@ public class PortalTests
     static Place Make(Web w, double units = 0)
     {
         string n = Web.Unique("p");
-        Add(w, "api/BillType", new { Type = n, Area = "North", Month = "January" });
-        int bt = w.Id("api/BillType", "Type", n);
-        Add(w, "api/House", new { Address = n, PhoneNumber = "555", BillType = bt, HouseSize = 3, ArduinoId = 1 });
-        int h = w.Id("api/House", "Address", n);
-        Add(w, "api/Appliance", new { Name = n + "a" });
-        int a = w.Id("api/Appliance", "Name", n + "a");
-        Add(w, "api/Room", new { HouseId = h, RoomName = n + "r", RoomId = 1, ArduinoId = 1, IPAddress = "10.0.0.1" });
-        int r = w.Id("api/Room/" + h, "RoomName", n + "r");
-        Add(w, "api/Device", new { RoomId = r, ApplianceId = a, Name = n + "d", Status = "On", Watt = 100, DeviceId = 1, ArduinoId = 1 });
-        int d = w.Id("api/Device/" + r, "Name", n + "d");
-        Add(w, "api/Bill", new { BillingMonth = "January", HouseId = h, BillingTypeId = bt, Amount = 0 });
-        int b = w.Id("api/Bill", "HouseId", h.ToString());
-        if (units > 0) Add(w, "api/DeviceBill", new { DeviceId = d, BillId = b, UnitsConsumed = units, Amount = 10 * units });
+        int bt = w.Add("api/BillType", new { Type = n, Area = "North", Month = "January" }, "Type", n);
+        int h = w.Add("api/House", new { Address = n, PhoneNumber = "555", BillType = bt, HouseSize = 3, ArduinoId = 1 }, "Address", n);
+        int a = w.Add("api/Appliance", new { Name = n + "a" }, "Name", n + "a");
+        int r = w.Add("api/Room", new { HouseId = h, RoomName = n + "r", RoomId = 1, ArduinoId = 1, IPAddress = "10.0.0.1" }, "RoomName", n + "r");
+        int d = w.Add("api/Device", new { RoomId = r, ApplianceId = a, Name = n + "d", Status = "On", Watt = 100, DeviceId = 1, ArduinoId = 1 }, "Name", n + "d");
+        int b = w.Add("api/Bill", new { BillingMonth = "January", HouseId = h, BillingTypeId = bt, Amount = 0 }, "HouseId", h.ToString());
+        if (units > 0) w.Add("api/DeviceBill", new { DeviceId = d, BillId = b, UnitsConsumed = units, Amount = 10 * units }, "DeviceId", d.ToString());
         return new Place(bt, h, r, a, d, b, n);
     }
 
-    static void Add(Web w, string path, object json) => Assert.True(w.Send(HttpMethod.Post, path, json).IsSuccessStatusCode, path);
-
     static Dictionary<string, string> F(string fields) => fields.Split('&').Select(f => f.Split('=', 2)).ToDictionary(f => f[0], f => f[1]);
 
-    // Adds a user of the type (of the house) through the API and signs in as it; lands on its rooms.
     static (Web, int) SignInUser(string type, int? house)
     {
         var w = new Web();
-        string n = Web.Unique("user");
-        Add(w, "api/User", new { Name = n, Password = "pw", Type = type, Status = "Active", Age = 30, Gender = "M", HouseId = house });
-        Assert.Contains("Rooms of " + n, w.Post("Admin/LoginCheck", F($"Name={n}&Password=pw")));
-        return (w, w.Id("api/User", "Name", n));
+        return (w, w.SignIn(type, house));
     }
 
     // Fills in the page's form as a browser does (inputs' values, selects' chosen or first options),

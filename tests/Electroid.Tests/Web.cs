@@ -37,13 +37,21 @@ public class Web
     public int Id(string list, string property, string value) =>
         Json(list).EnumerateArray().Single(x => x.GetProperty(property).ToString() == value).GetProperty("Id").GetInt32();
 
-    // Adds a master admin through the API and signs in as it; answers its id.
-    public int SignIn()
+    // Adds a row through the API; answers the id of the list's one row whose property has the value.
+    public int Add(string api, object body, string property, string value)
     {
-        string name = Unique("admin");
-        Assert.Equal(HttpStatusCode.Created, Send(HttpMethod.Post, "api/User", new { Name = name, Password = "pw", Type = "MasterAdmin", Status = "Active", Age = 40, Gender = "F" }).StatusCode);
-        Assert.Contains("enterHouse", Post("Admin/LoginCheck", new() { ["Name"] = name, ["Password"] = "pw" }));
-        return Id("api/User", "Name", name);
+        Assert.Equal(HttpStatusCode.Created, Send(HttpMethod.Post, api, body).StatusCode);
+        return Id(api, property, value);
+    }
+
+    // Adds a user of the type (of the house) through the API and signs in as it, landing on
+    // the houses (master admin) or the user's rooms; answers its id.
+    public int SignIn(string type = "MasterAdmin", int? house = null)
+    {
+        string name = Unique(type);
+        int id = Add("api/User", new { Name = name, Password = "pw", Type = type, Status = "Active", Age = 40, Gender = "F", HouseId = house }, "Name", name);
+        Assert.Contains(type == "MasterAdmin" ? "enterHouse" : "Rooms of " + name, Post("Admin/LoginCheck", new() { ["Name"] = name, ["Password"] = "pw" }));
+        return id;
     }
 
     static string Text(HttpResponseMessage response)
