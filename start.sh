@@ -28,7 +28,7 @@ if ! $PSQL -d electroid -c 'select 1' >/dev/null 2>&1; then
 fi
 
 # mono-fastcgi-server4 behind nginx
-MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:$FCGI_PORT \
+nohup fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:$FCGI_PORT \
   >"$RUN/log/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 cat > "$RUN/nginx.conf" <<NGINX
