@@ -171,7 +171,9 @@ public class ApiTests
         Assert.Equal("Total Units:0;Bill:0", JsonSerializer.Deserialize<string>(web.Get($"api/BillEstimation?houseId={house}&monthNo={now.Month % 12 + 1}&yearNo=1999")));
 
         Assert.Equal(new[] { $"Device Name :{device};Amount :15;Units :2;Room :{room}" }, JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceDetails" + query)));
-        Assert.Equal(new[] { $"Room Name:{room};Units:2;Amount:15" }, JsonSerializer.Deserialize<string[]>(web.Get("api/RoomDetail" + query)));
+        string[] rooms = { $"Room Name:{room};Units:2;Amount:15" };
+        Assert.Equal(rooms, JsonSerializer.Deserialize<string[]>(web.Get("api/RoomDetail" + query)));
         Assert.Contains($"Device Name:{device};Units:1", JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceAnalysis" + query)));
+        Assert.Equal(rooms, JsonSerializer.Deserialize<string[]>(web.Get("api/RoomDetail" + query))); // DeviceAnalysis leaves the bill as it found it
     }
 }

@@ -170,9 +170,9 @@ public class PortalTests
         w.SignIn();
         var p = Make(w);
         string n = Web.Unique("gst");
-        Assert.Contains(n, Submit(w, w.Get("Admin/addTaxationDetail"), $"Name={n}&Percentage=5&BillTypeId={p.BillType}"));
+        Assert.Contains(n, Submit(w, w.Get("Admin/addTaxationDetail"), $"Name={n}&Percentage=0.05&BillTypeId={p.BillType}"));
         int t = w.Id("api/TaxationDetail", "Name", n);
-        Assert.Contains($"5 % on bill type {p.BillType}", w.Get($"Admin/viewTaxationDetail/{t}"));
+        Assert.Contains($"<p>5 % on bill type {p.BillType}", w.Get($"Admin/viewTaxationDetail/{t}"));
         Assert.Contains($"<td>{n}</td><td>7</td><td>{p.BillType}</td>", Submit(w, w.Get($"Admin/updateTaxationDetail/{t}"), "Percentage=7"));
         Assert.DoesNotContain(n, w.Get($"Admin/deleteTaxationDetail/{t}"));
     }

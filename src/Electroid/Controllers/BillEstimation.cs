@@ -159,6 +159,9 @@ namespace Electroid.Controllers
             {
                 deviceString[i] = "Device Name:" + devices[i].Name + ";Units:" + Math.Round(device_units[i] / tot_units, 2, MidpointRounding.AwayFromZero);
             }
+            BillType bt = repository.getBillType(getMonthName(month) + ":" + year, houseId);
+            Bill bill = repository.getBill(repository.getHouseById(houseId), bt);
+            setToNull(bill, houseId, month, year);
             return deviceString.ToList();
         }
 
