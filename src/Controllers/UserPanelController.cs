@@ -16,7 +16,7 @@ namespace Electroid.Controllers
     {
         public ActionResult roomsView(int id)
         {
-            if (Session["Use"] == null)
+            if (Session["Use"] == null || ((User)Session["Use"]).Id != id)
             {
                 return RedirectToAction("../Home/Index");
 
@@ -92,7 +92,7 @@ namespace Electroid.Controllers
 
         public ActionResult viewProfile(int id)
         {
-            if (Session["Use"] == null)
+            if (Session["Use"] == null || ((User)Session["Use"]).Id != id)
             {
                 return RedirectToAction("../Home/Index");
 
@@ -103,7 +103,7 @@ namespace Electroid.Controllers
 
         public ActionResult updateUserInfo(int id)
         {
-            if (Session["Use"] == null)
+            if (Session["Use"] == null || ((User)Session["Use"]).Id != id)
             {
                 return RedirectToAction("../Home/Index");
 
@@ -112,15 +112,17 @@ namespace Electroid.Controllers
             return View(db.Users.First(x => x.Id == id)); 
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedUserInfo(User obj)
         {
-            if (Session["Use"] == null)
+            if (Session["Use"] == null || ((User)Session["Use"]).Id != obj.Id)
             {
                 return RedirectToAction("../Home/Index");
 
             }
             Database1Entities1 db = new Database1Entities1();
-            db.Entry(obj).State = EntityState.Modified;
+            // Only the fields of the user's own form change; type and house stay as the master admin set them.
+            TryUpdateModel(db.Users.First(x => x.Id == obj.Id), new[] { "Name", "Password", "Status", "Age", "Gender" });
             db.SaveChanges();
             return RedirectToAction("viewProfile", new { id = obj.Id });
         }
@@ -192,7 +194,7 @@ namespace Electroid.Controllers
             var pieRoomData = new System.Web.Helpers.Chart(width: 1000, height: 400, theme: null, themePath: null)
            .AddTitle(text: "Rooms Consumption")
            .AddLegend("Analysis", "Analysis")
-           .AddSeries(name: "", chartType: "pie", chartArea: null, axisLabel: null, legend: null, markerStep: 1, xValue: roomname, xField: "RoomName", yValues: units, yFields: "UnitsConsumed"
+           .AddSeries(name: "", chartType: "pie", chartArea: null, axisLabel: null, legend: null, markerStep: 1, xValue: roomname, xField: null, yValues: units, yFields: null
            )
            .GetBytes("png");
             
@@ -200,8 +202,13 @@ namespace Electroid.Controllers
 
         }
 
-        public JsonResult pieChart(int id)
+        public ActionResult pieChart(int id)
         {
+            if (Session["Use"] == null)
+            {
+                return RedirectToAction("../Home/Index");
+
+            }
             Database1Entities1 db = new Database1Entities1();
             List<Room> roo = db.Rooms.Where(x => x.HouseId == id).ToList();
             List<string> roomname = new List<string>();
@@ -283,8 +290,13 @@ namespace Electroid.Controllers
                return File(houseDevicesData, "image/bytes");
      
         }
-        public JsonResult columnChart(int id)
+        public ActionResult columnChart(int id)
         {
+            if (Session["Use"] == null)
+            {
+                return RedirectToAction("../Home/Index");
+
+            }
             Database1Entities1 db = new Database1Entities1();
             List<Appliance> app = new List<Appliance>();
             app = db.Devices.Where(x => x.Room.HouseId == id).Select(x => x.Appliance).Distinct().ToList();

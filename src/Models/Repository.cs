@@ -587,7 +587,7 @@ namespace Electroid.Models
 
         public DeviceBill getDeviceBill(int deviceId, int billId)
         {
-            DeviceBill deviceBill = de.DeviceBills.FirstOrDefault(x => (x.DeviceId==deviceId));
+            DeviceBill deviceBill = de.DeviceBills.FirstOrDefault(x => (x.DeviceId==deviceId)&&(x.BillId==billId));
                 
             if(deviceBill == null)
             {

@@ -81,7 +81,11 @@ public class ApiTests
     {
         string name = Web.Unique("user");
         int id = web.Add("api/User", new { Name = name, Password = "pw", Status = "Active", Type = "User", Age = 30, Gender = "M" }, "Name", name);
-        Assert.Equal(id, web.Json($"api/User?name={name}&password=pw").GetProperty("Id").GetInt32());
+        JsonElement login = web.Json($"api/User?name={name}&password=pw");
+        Assert.Equal(id, login.GetProperty("Id").GetInt32());
+        // Neither the login nor the list gives a password away.
+        Assert.Equal(JsonValueKind.Null, login.GetProperty("Password").ValueKind);
+        Assert.All(web.Json("api/User").EnumerateArray(), x => Assert.Equal(JsonValueKind.Null, x.GetProperty("Password").ValueKind));
         Assert.Equal("null", web.Get($"api/User?name={name}&password=wrong"));
         UpdateAndDelete("api/User", id, new { Id = id, Name = name + "x", Password = "pw", Status = "Active", Type = "Admin", Age = 31, Gender = "M" }, "Name", name + "x");
     }
@@ -145,33 +149,39 @@ public class ApiTests
     }
 
     // Jobs 13 to 16 on one house, worked out by hand from BillEstimation's formulas:
-    // a 1000 W device on for 2 hours is 2 units; at 5 a unit (slab 0-1000) that is 5 + 10 = 15,
-    // then taxation 10% of 15 and an other tax of 10 make the bill 26.5.
+    // a 1000 W device on twice for 2 hours is 4 units; at 5 a unit in the slabs 0-2 and 3-1000 that is
+    // 10 + 5 = 15 (the third unit lies between the slabs and carries no charge), then taxation 10% of 15
+    // and an other tax of 10 make the bill 26.5. The device also has a bill of an earlier bill type.
     [Fact]
     public void BillEstimationJobs()
     {
         DateTime now = DateTime.Now;
         string month = new DateTime(2000, now.Month, 1).ToString("MMMM", CultureInfo.InvariantCulture).Replace("February", "Feburary") + ":" + now.Year;
         int billType = BillType(month);
-        web.Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 1000, Charges = 5 }, "BillTypeId", billType.ToString());
+        foreach (var slab in new[] { new { StartingLimit = 0, EndingLimit = 2 }, new { StartingLimit = 3, EndingLimit = 1000 } })
+            Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Post, "api/SlabDetail", new { BillTypeId = billType, slab.StartingLimit, slab.EndingLimit, Charges = 5 }).StatusCode);
         web.Add("api/TaxationDetail", new { Name = "tax", Percentage = 0.1, BillTypeId = billType }, "BillTypeId", billType.ToString());
         web.Add("api/OtherTax", new { Name = "fee", Amount = 10, BillTypeId = billType }, "BillTypeId", billType.ToString());
         int house = House(billType);
         string room = Web.Unique("Hall"), device = Web.Unique("Lamp");
-        Device(Room(house, room), Appliance(Web.Unique("Light")), device);
+        int deviceId = Device(Room(house, room), Appliance(Web.Unique("Light")), device);
+        string earlier = Web.Unique("March:");
+        int oldBill = web.Add("api/Bill", new { BillingMonth = earlier, HouseId = house, BillingTypeId = BillType(earlier), Amount = 0 }, "BillingMonth", earlier);
+        web.Add("api/DeviceBill", new { UnitsConsumed = 0, DeviceId = deviceId, BillId = oldBill, Amount = 0 }, "DeviceId", deviceId.ToString());
         string start = new DateTime(now.Year, now.Month, 1).ToString("yyyy-MM-dd");
-        Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, $"api/DeviceStatus?value=1;{start} 00:00;{start} 02:00;1;{house};1").StatusCode);
+        foreach (string period in new[] { $"{start} 00:00;{start} 02:00", $"{start} 03:00;{start} 05:00" })
+            Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, $"api/DeviceStatus?value=1;{period};1;{house};1").StatusCode);
         string query = $"?houseId={house}&monthNo={now.Month}&yearNo={now.Year}";
 
         string[] estimate = JsonSerializer.Deserialize<string>(web.Get("api/BillEstimation" + query)).Split(';');
-        Assert.Equal(new[] { "Current Units:2", "Current Amount :26.5" }, estimate.Take(2));
-        double expectedUnits = 2.0 / now.Day * DateTime.DaysInMonth(now.Year, now.Month);
+        Assert.Equal(new[] { "Current Units:4", "Current Amount :26.5" }, estimate.Take(2));
+        double expectedUnits = 4.0 / now.Day * DateTime.DaysInMonth(now.Year, now.Month);
         Assert.Equal(expectedUnits, double.Parse(estimate[2].Split(':')[1], CultureInfo.InvariantCulture), 2);
-        Assert.Equal(2.1 * 5 * expectedUnits + 10, double.Parse(estimate[3].Split(':')[1], CultureInfo.InvariantCulture), 1);
+        Assert.Equal(1.1 * 5 * (expectedUnits - 1) + 10, double.Parse(estimate[3].Split(':')[1], CultureInfo.InvariantCulture), 1);
         Assert.Equal("Total Units:0;Bill:0", JsonSerializer.Deserialize<string>(web.Get($"api/BillEstimation?houseId={house}&monthNo={now.Month % 12 + 1}&yearNo=1999")));
 
-        Assert.Equal(new[] { $"Device Name :{device};Amount :15;Units :2;Room :{room}" }, JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceDetails" + query)));
-        string[] rooms = { $"Room Name:{room};Units:2;Amount:15" };
+        Assert.Equal(new[] { $"Device Name :{device};Amount :15;Units :4;Room :{room}" }, JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceDetails" + query)));
+        string[] rooms = { $"Room Name:{room};Units:4;Amount:15" };
         Assert.Equal(rooms, JsonSerializer.Deserialize<string[]>(web.Get("api/RoomDetail" + query)));
         Assert.Contains($"Device Name:{device};Units:1", JsonSerializer.Deserialize<string[]>(web.Get("api/DeviceAnalysis" + query)));
         Assert.Equal(rooms, JsonSerializer.Deserialize<string[]>(web.Get("api/RoomDetail" + query))); // DeviceAnalysis leaves the bill as it found it

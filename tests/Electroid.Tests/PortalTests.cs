@@ -35,7 +35,7 @@ public class PortalTests
     // changes the named fields, which must be in the form, and posts it to its action; answers the landed page.
     static string Submit(Web w, string page, string changes)
     {
-        var form = Regex.Matches(page, "<input(?: type=\"\\w+\")? name=\"(\\w+)\"(?: value=\"([^\"]*)\")?")
+        var form = Regex.Matches(page, "<input(?: type=\"\\w+\")? name=\"(\\w+)\"(?: type=\"\\w+\")?(?: value=\"([^\"]*)\")?")
             .ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
         foreach (Match s in Regex.Matches(page, "<select name=\"(\\w+)\">(.*?)</select>"))
             form[s.Groups[1].Value] = Regex.Matches(s.Groups[2].Value, "<option(?: value=\"([^\"]*)\")?( selected)?[^>]*>([^<]*)")
@@ -43,6 +43,10 @@ public class PortalTests
         foreach (var c in F(changes)) { Assert.True(form.ContainsKey(c.Key), c.Key); form[c.Key] = c.Value; }
         return w.Post(Regex.Match(page, "<form method=\"post\" action=\"([^\"]+)\"").Groups[1].Value, form);
     }
+
+    // Posts the page's delete form for the path, as its button does; answers the landed page.
+    static string Delete(Web w, string page, string path) =>
+        w.Post(path, new() { ["__RequestVerificationToken"] = Regex.Match(page, $"action=\"/{path}\">[^>]*value=\"([^\"]*)\"").Groups[1].Value });
 
     static void Png(byte[] png, int width, int height)
     {
@@ -59,8 +63,10 @@ public class PortalTests
     {
         var w = new Web();
         Assert.Contains("action=\"/Admin/LoginCheck\"", w.Get("Admin/Login"));
-        w.SignIn();
+        int master = w.SignIn();
         var (admin, id) = SignInUser("Admin", null);
+        foreach (string path in new[] { "Admin/viewUsers", "Admin/houseAnalysisGraph", $"UserPanel/viewProfile/{master}", $"UserPanel/roomsView/{master}" })
+            Assert.Contains("Home electricity", admin.Get(path));
         Assert.Contains("Home electricity", admin.Get("UserPanel/logout"));
         Assert.Contains("Home electricity", admin.Get("UserPanel/roomsView/" + id));
     }
@@ -72,7 +78,8 @@ public class PortalTests
         string page = w.Post("Admin/LoginCheck", F("Name=nobody&Password=wrong"));
         Assert.Contains("Not Valid User", page);
         Assert.Contains("action=\"/Admin/LoginCheck\"", page);
-        foreach (string path in new[] { "Admin/viewInfo", "Admin/viewUsers", "UserPanel/roomsView/1", "UserPanel/roomGraph" })
+        foreach (string path in new[] { "Admin/viewInfo", "Admin/viewUsers", "UserPanel/roomsView/1", "UserPanel/roomGraph",
+            "Admin/devicesAnalysisGraph", "Admin/CheckUserEmail?UserName=x", "UserPanel/pieChart/1", "UserPanel/columnChart/1" })
             Assert.Contains("Home electricity", w.Get(path));
     }
 
@@ -87,7 +94,7 @@ public class PortalTests
         int h = w.Id("api/House", "Address", a);
         Assert.Contains($"/Admin/addRoom/{h}\"", w.Get("Admin/viewHouse/" + h));
         Assert.Contains($"<td>{a}b</td><td>555</td><td>{p.BillType}</td><td>4</td><td>9</td>", Submit(w, w.Get("Admin/updateHouse/" + h), $"Address={a}b"));
-        Assert.DoesNotContain(a, w.Get("Admin/deleteHouse/" + h));
+        Assert.DoesNotContain(a, Delete(w, w.Get("Admin/viewInfo"), "Admin/deleteHouse/" + h));
     }
 
     [Fact] // 20
@@ -103,7 +110,10 @@ public class PortalTests
         Assert.Contains($"<td>{n}b</td><td>User</td><td>Active</td><td>{p.House}</td><td>21</td><td>M</td>", Submit(w, w.Get("Admin/updateUser/" + id), $"Name={n}b&Age=21"));
         Assert.Equal("true", w.Get($"Admin/CheckUserEmail?UserName={n}b"));
         Assert.Equal("false", w.Get($"Admin/CheckUserEmail?UserName={n}"));
-        Assert.DoesNotContain(n, w.Get("Admin/deleteUser/" + id));
+        // Only the page's own form deletes: not a link, nor a post from another site.
+        Assert.Equal(HttpStatusCode.NotFound, w.Send(HttpMethod.Get, "Admin/deleteUser/" + id).StatusCode);
+        Assert.False(w.Send(HttpMethod.Post, "Admin/deleteUser/" + id).IsSuccessStatusCode);
+        Assert.DoesNotContain(n, Delete(w, w.Get("Admin/viewUsers"), "Admin/deleteUser/" + id));
     }
 
     [Fact] // 21
@@ -130,7 +140,7 @@ public class PortalTests
         int r = w.Id($"api/Room/{p.House}", "RoomName", n);
         Assert.Contains($"/Admin/addDevice/{r}\"", w.Get($"Admin/viewRoom/{r}"));
         Assert.Contains($"<td>{n}b</td><td>2</td><td>3</td><td>10.0.0.2</td>", Submit(w, w.Get($"Admin/updateRoom/{r}"), $"RoomName={n}b"));
-        Assert.DoesNotContain(n, w.Get($"Admin/deleteRoom/{r}"));
+        Assert.DoesNotContain(n, Delete(w, w.Get($"Admin/viewHouse/{p.House}"), $"Admin/deleteRoom/{r}"));
     }
 
     [Fact] // 23
@@ -147,7 +157,7 @@ public class PortalTests
         string update = w.Get($"Admin/updateDevice/{d}");
         Assert.Contains($"value=\"{p.Appliance}\" selected=\"selected\"", update);
         Assert.Contains($"<td>{n}b</td><td>2</td><td>{p.Appliance}</td><td>3</td><td>Off</td><td>60</td>", Submit(w, update, $"Name={n}b"));
-        w.Get($"Admin/deleteDevice/{d}");
+        Delete(w, w.Get($"Admin/viewRoom/{p.Room}"), $"Admin/deleteDevice/{d}");
         Assert.DoesNotContain(n, w.Get($"Admin/viewRoom/{p.Room}"));
     }
 
@@ -160,7 +170,7 @@ public class PortalTests
         Assert.Contains(n, Submit(w, w.Get("Admin/addAppliance"), "Name=" + n));
         int a = w.Id("api/Appliance", "Name", n);
         Assert.Contains($"<td>{n}b</td>", Submit(w, w.Get($"Admin/updateAppliance/{a}"), $"Name={n}b"));
-        Assert.DoesNotContain(n, w.Get($"Admin/deleteAppliance/{a}"));
+        Assert.DoesNotContain(n, Delete(w, w.Get("Admin/viewAppliances"), $"Admin/deleteAppliance/{a}"));
     }
 
     [Fact] // 25
@@ -174,7 +184,7 @@ public class PortalTests
         int t = w.Id("api/TaxationDetail", "Name", n);
         Assert.Contains($"<p>5 % on bill type {p.BillType}", w.Get($"Admin/viewTaxationDetail/{t}"));
         Assert.Contains($"<td>{n}</td><td>7</td><td>{p.BillType}</td>", Submit(w, w.Get($"Admin/updateTaxationDetail/{t}"), "Percentage=7"));
-        Assert.DoesNotContain(n, w.Get($"Admin/deleteTaxationDetail/{t}"));
+        Assert.DoesNotContain(n, Delete(w, w.Get("Admin/viewAllTaxationDetails"), $"Admin/deleteTaxationDetail/{t}"));
     }
 
     [Fact] // 26
@@ -203,7 +213,8 @@ public class PortalTests
         Png(w.Bytes("Admin/makeGraph"), 600, 400);
         Png(w.Bytes("Admin/houseGraph"), 1000, 500);
         Assert.Equal(7, Value(w.Json("Admin/devicesAnalysisGraph"), "applianceName", p.Name + "a", "deviceBill"));
-        // houseAnalysisGraph keeps the first two houses: each shows the units of its devices' bills.
+        // houseAnalysisGraph shows every house, each with the units of its devices' bills.
+        Assert.Equal(w.Json("api/House").GetArrayLength(), w.Json("Admin/houseAnalysisGraph").GetArrayLength());
         var rooms = w.Json("api/Room").EnumerateArray().ToDictionary(r => r.GetProperty("Id").GetInt32(), r => r.GetProperty("HouseId").GetInt32());
         var houseOf = w.Json("api/Device").EnumerateArray().ToDictionary(d => d.GetProperty("Id").GetInt32(), d => rooms[d.GetProperty("RoomId").GetInt32()].ToString());
         var bills = w.Json("api/DeviceBill").EnumerateArray().ToList();
@@ -231,7 +242,11 @@ public class PortalTests
         var p = Make(new Web());
         var (w, id) = SignInUser("User", p.House);
         Assert.Contains($"/UserPanel/updateUserInfo/{id}\"", w.Get($"UserPanel/viewProfile/{id}"));
-        Assert.Contains($"<p>User, house {p.House}, status Active, age 33, gender F</p>", Submit(w, w.Get($"UserPanel/updateUserInfo/{id}"), "Age=33&Gender=F"));
+        // The user's own form changes neither the user's type and house, nor another user.
+        Assert.Contains($"<p>User, house {p.House}, status Active, age 33, gender F</p>", Submit(w, w.Get($"UserPanel/updateUserInfo/{id}"), "Age=33&Gender=F&Type=MasterAdmin&HouseId="));
+        var (other, otherId) = SignInUser("User", p.House);
+        Assert.Contains("Home electricity", Submit(w, w.Get($"UserPanel/updateUserInfo/{id}"), $"Id={otherId}&Name=x"));
+        Assert.DoesNotContain("<h1>x</h1>", other.Get($"UserPanel/viewProfile/{otherId}"));
     }
 
     [Fact] // 30

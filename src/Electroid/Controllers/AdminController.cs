@@ -13,6 +13,16 @@ namespace Electroid.Controllers
     {
         IRepository rep = new Repository();
 
+        // Admin pages are the master admin's own: every other visitor is sent home, but for signing in.
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            string action = filterContext.ActionDescriptor.ActionName;
+            if (action != "Login" && action != "LoginCheck" && (Session["Use"] as User)?.Type != "MasterAdmin")
+            {
+                filterContext.Result = RedirectToAction("../Home/Index");
+            }
+        }
+
         // View pages (Main Page)
         public ActionResult Login()
         {
@@ -173,6 +183,7 @@ namespace Electroid.Controllers
             }                
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedHouse(House obj)
         {
             if (Session["Use"] != null)
@@ -188,6 +199,7 @@ namespace Electroid.Controllers
             }                       
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult deleteHouse(int id)
         {
             if (Session["Use"] != null)
@@ -225,6 +237,7 @@ namespace Electroid.Controllers
             }           
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedUser(User obj)
         {
             if (Session["Use"] != null)
@@ -240,6 +253,7 @@ namespace Electroid.Controllers
             }            
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult deleteUser(int id)
         {
             if (Session["Use"] != null)
@@ -289,6 +303,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedMasterAdmin(User obj)
         {
             if (Session["Use"] != null)
@@ -344,6 +359,7 @@ namespace Electroid.Controllers
             }            
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedRoom(Room obj)
         {
             if (Session["Use"] != null)
@@ -358,6 +374,7 @@ namespace Electroid.Controllers
                 return RedirectToAction("../Home/Index");
             }            
         }
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult deleteRoom(int id)
         {
             if (Session["Use"] != null)
@@ -433,6 +450,7 @@ namespace Electroid.Controllers
             }            
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedDevice(Device obj)
         {
             if (Session["Use"] != null)
@@ -448,6 +466,7 @@ namespace Electroid.Controllers
             }            
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult deleteDevice(int id)
         {
             if (Session["Use"] != null)
@@ -493,6 +512,7 @@ namespace Electroid.Controllers
             }            
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUser(User obj)
         {
             if (Session["Use"] != null)
@@ -561,6 +581,7 @@ namespace Electroid.Controllers
             }            
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveRoom(Room obj)
         {
             if (Session["Use"] != null)
@@ -595,6 +616,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveAppliance(Appliance obj)
         {
             if (Session["Use"] != null)
@@ -653,6 +675,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedAppliance(Appliance obj)
         {
             if (Session["Use"] != null)
@@ -668,6 +691,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult deleteAppliance(int id)
         {
             if (Session["Use"] != null)
@@ -748,6 +772,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveUpdatedTaxationDetail(TaxationDetail obj)
         {
             if (Session["Use"] != null)
@@ -763,6 +788,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult deleteTaxationDetail(int id)
         {
             if (Session["Use"] != null)
@@ -810,6 +836,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveDevice(Device obj)
         {
             if (Session["Use"] != null)
@@ -859,6 +886,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveDeviceBill(DeviceBill obj)
         {
             if (Session["Use"] != null)
@@ -901,6 +929,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveDeviceStatus(DeviceStatu obj)
         {
             if (Session["Use"] != null)
@@ -935,6 +964,7 @@ namespace Electroid.Controllers
             
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult saveTaxationDetail(TaxationDetail obj)
         {
             if (Session["Use"] != null)
@@ -956,6 +986,7 @@ namespace Electroid.Controllers
             }
         }
 
+        [HttpPost, ValidateAntiForgeryToken]
         public ActionResult addHouse(House obj)
         {
             if (Session["Use"] != null)
@@ -1195,7 +1226,7 @@ namespace Electroid.Controllers
                 obj = new HouseAnalysis();
             } 
 
-            return Json(houseData.Take(2).ToList(), JsonRequestBehavior.AllowGet);
+            return Json(houseData, JsonRequestBehavior.AllowGet);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Electroid.Controllers
             Bill bill = repository.getBill(house, bt);
 
             double chargesPerUnit = 0;
-            double amountOfDevice = bill.Amount;
+            double amountOfDevice = 0;
             double totalBillUnits = repository.totalUnits(house);
             double deviceUnits = (ds.EndingTime.Subtract(ds.StartingTime)).TotalHours;
             deviceUnits *= repository.getDevice(ds).Watt / 1000d;
@@ -34,7 +34,7 @@ namespace Electroid.Controllers
                     {
                         if (totalBillUnits > s.StartingLimit && totalBillUnits <= s.EndingLimit)
                         {
-                            chargesPerUnit += deviceUnits * s.Charges;
+                            chargesPerUnit = deviceUnits * s.Charges;
                             amountOfDevice += chargesPerUnit;
                         }
                     }
@@ -48,16 +48,16 @@ namespace Electroid.Controllers
                     {
                         if (totalBillUnits > s.StartingLimit && totalBillUnits <= s.EndingLimit)
                         {
-                            chargesPerUnit += 1 * s.Charges;
+                            chargesPerUnit = 1 * s.Charges;
                             amountOfDevice += chargesPerUnit;
                         }
                     }
                 }
             }
             DeviceBill db = repository.getDeviceBill(repository.getDevice(ds).Id, bill.Id);
-            db.Amount = amountOfDevice;
-            db.UnitsConsumed = deviceBillUnits;
-            bill.Amount += db.Amount;
+            db.Amount += amountOfDevice;
+            db.UnitsConsumed += deviceBillUnits;
+            bill.Amount += amountOfDevice;
             repository.updateBill(bill);
             repository.updateDeviceBill(db);
         }
@@ -226,6 +226,7 @@ namespace Electroid.Controllers
 
             while (units > 0)
             {
+                double unitsLeft = units;
                 foreach (SlabDetail s in slabDetailList)
                 {
                     if (units > s.StartingLimit && units <= s.EndingLimit)
@@ -242,8 +243,12 @@ namespace Electroid.Controllers
                         }
                     }
                 }
+                // No slab holds these units: they carry no charge.
+                if (units == unitsLeft)
+                {
+                    units -= 1;
+                }
             }
-            taxation = chargesPerUnit;
 
             foreach (TaxationDetail td in bt.TaxationDetails)
             {

@@ -31,7 +31,6 @@ namespace Electroid.Controllers
                 user.Id = User[i].Id;
                 user.HouseId = User[i].HouseId;
                 user.Name = User[i].Name;
-                user.Password = User[i].Password;
                 user.Status = User[i].Status;
                 user.Type = User[i].Type;
                 user.Age = User[i].Age;
@@ -60,7 +59,6 @@ namespace Electroid.Controllers
             } user.Id = obj.Id;
                 user.HouseId = obj.HouseId;
                 user.Name = obj.Name;
-                user.Password = obj.Password;
                 user.Status = obj.Status;
                 user.Type = obj.Type;
                 user.Age = obj.Age;
