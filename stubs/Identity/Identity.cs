@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.AspNet.Identity (not served): only the members Electroid calls,
-// used by ApplicationUser.GenerateUserIdentityAsync in src/Electroid/Models/IdentityModels.cs.
+// used by ApplicationUser.GenerateUserIdentityAsync in src/Models/IdentityModels.cs.
 using System;
 using System.Security.Claims;
 using System.Threading.Tasks;
