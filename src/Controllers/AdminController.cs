@@ -538,16 +538,16 @@ namespace Electroid.Controllers
             if (Session["Use"] != null)
             {
                 Database1Entities1 db = new Database1Entities1();
-                List<int> taxés = new List<int>();
+                List<int> billTypeIds = new List<int>();
                 try
                 {
-                    taxés = db.BillTypes.Select(x => x.Id).ToList();
+                    billTypeIds = db.BillTypes.Select(x => x.Id).ToList();
                 }
                 catch (Exception ex)
                 {
-                    taxés = null;
+                    billTypeIds = null;
                 }
-                return View(taxés);
+                return View(billTypeIds);
             }
             else
             {
@@ -1033,10 +1033,10 @@ namespace Electroid.Controllers
             List<Appliance> all_appliances = new List<Appliance>();
             all_appliances = db.Appliances.ToList();
 
-            List<string> colors = new List<string>();
+            List<string> applianceNames = new List<string>();
             for (int i = 0; i < all_appliances.Count; i++)
             {
-                colors.Add(all_appliances[i].Name);
+                applianceNames.Add(all_appliances[i].Name);
             }
 
             double sum = 0;
@@ -1063,9 +1063,9 @@ namespace Electroid.Controllers
             }
             List<UserDevicesData> houseData = new List<UserDevicesData>();
             UserDevicesData obj = new UserDevicesData();
-            for (int i = 0; i < colors.Count; i++)
+            for (int i = 0; i < applianceNames.Count; i++)
             {
-                obj.applianceName = colors[i];
+                obj.applianceName = applianceNames[i];
                 obj.deviceBill = (int)dev_bills_data[i];
                 houseData.Add(obj);
                 obj = new UserDevicesData();
@@ -1081,11 +1081,11 @@ namespace Electroid.Controllers
                 List<Appliance> all_appliances = new List<Appliance>();
                 all_appliances = db.Appliances.ToList();
 
-                List<string> colors = new List<string>();
+                List<string> applianceNames = new List<string>();
 
                 for (int i = 0; i < all_appliances.Count; i++)
                 {
-                    colors.Add(all_appliances[i].Name);
+                    applianceNames.Add(all_appliances[i].Name);
                 }
 
                 double sum = 0;
@@ -1112,7 +1112,7 @@ namespace Electroid.Controllers
                 var chart = new Chart(600, 400)
                     .AddTitle("Overall Devices Consumption")
                     .AddLegend("Analysis", "Analysis")                
-                    .AddSeries("Employee", chartType: "pie", xValue: colors, xField: null, yValues: dev_bills_data)
+                    .AddSeries("Employee", chartType: "pie", xValue: applianceNames, xField: null, yValues: dev_bills_data)
                     .GetBytes("png");
                 return File(chart, "image/bytes");
             }

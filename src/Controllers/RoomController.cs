@@ -13,18 +13,18 @@ namespace Electroid.Controllers
         // GET api/<controller>
         public List<Room> Get()
         {
-            List<Room> Room = new List<Room>();
+            List<Room> rooms = new List<Room>();
             List<Room> SendRoom = new List<Room>();
             Room room = new Room();
-            Room = rep.getAllRooms();
-            for(int i=0;i<Room.Count;i++)
+            rooms = rep.getAllRooms();
+            for(int i=0;i<rooms.Count;i++)
             { room = new Room();
-                room.Id = Room[i].Id;
-                room.HouseId = Room[i].HouseId;
-                room.ArduinoId = Room[i].ArduinoId;
-                room.RoomName = Room[i].RoomName;
-                room.IPAddress = Room[i].IPAddress;
-                room.RoomId = Room[i].RoomId;
+                room.Id = rooms[i].Id;
+                room.HouseId = rooms[i].HouseId;
+                room.ArduinoId = rooms[i].ArduinoId;
+                room.RoomName = rooms[i].RoomName;
+                room.IPAddress = rooms[i].IPAddress;
+                room.RoomId = rooms[i].RoomId;
                 SendRoom.Add(room);
             }
             return SendRoom;
@@ -35,18 +35,18 @@ namespace Electroid.Controllers
         {
             try
             {
-                List<Room> Room = new List<Room>();
+                List<Room> rooms = new List<Room>();
                 List<Room> SendRoom = new List<Room>();
                 Room room = new Room();
-                Room = rep.getRoomsById(id);
-                for(int i=0;i<Room.Count;i++)
+                rooms = rep.getRoomsById(id);
+                for(int i=0;i<rooms.Count;i++)
                 { room = new Room();
-                    room.Id = Room[i].Id;
-                    room.HouseId = Room[i].HouseId;
-                    room.ArduinoId = Room[i].ArduinoId;
-                    room.RoomName = Room[i].RoomName;
-                    room.IPAddress = Room[i].IPAddress;
-                    room.RoomId = Room[i].RoomId;
+                    room.Id = rooms[i].Id;
+                    room.HouseId = rooms[i].HouseId;
+                    room.ArduinoId = rooms[i].ArduinoId;
+                    room.RoomName = rooms[i].RoomName;
+                    room.IPAddress = rooms[i].IPAddress;
+                    room.RoomId = rooms[i].RoomId;
                     SendRoom.Add(room);
                 }
                 return SendRoom;

@@ -13,10 +13,10 @@ namespace Electroid.Controllers
         Database1Entities1 de = new Database1Entities1();
         public List<User> Get()
         {
-            List<User> User = new List<User>();
+            List<User> users = new List<User>();
             List<User> SendUser = new List<User>();
             try {
-             User = rep.getAllUsers();
+             users = rep.getAllUsers();
             }
             catch(Exception ex1)
             
@@ -25,16 +25,16 @@ namespace Electroid.Controllers
                 
             }
             User user = new User();
-            for (int i = 0; i < User.Count; i++)
+            for (int i = 0; i < users.Count; i++)
             {
                 user = new User();
-                user.Id = User[i].Id;
-                user.HouseId = User[i].HouseId;
-                user.Name = User[i].Name;
-                user.Status = User[i].Status;
-                user.Type = User[i].Type;
-                user.Age = User[i].Age;
-                user.Gender = User[i].Gender;
+                user.Id = users[i].Id;
+                user.HouseId = users[i].HouseId;
+                user.Name = users[i].Name;
+                user.Status = users[i].Status;
+                user.Type = users[i].Type;
+                user.Age = users[i].Age;
+                user.Gender = users[i].Gender;
                 SendUser.Add(user);
             }
 

@@ -156,23 +156,23 @@ namespace Electroid.Controllers
 
             }
             Database1Entities1 db = new Database1Entities1();
-            List<Room> roo = db.Rooms.Where(x => x.HouseId == id).ToList();
+            List<Room> rooms = db.Rooms.Where(x => x.HouseId == id).ToList();
             List<string> roomname = new List<string>();
-            for (var i = 0; i < roo.Count; i++)
+            for (var i = 0; i < rooms.Count; i++)
             {
                 // adding each room name in list
-                roomname.Add(roo[i].RoomName);
+                roomname.Add(rooms[i].RoomName);
             }
 
             List<DeviceBill> obj = new List<DeviceBill>();
             List<double> units = new List<double>();
             int total = 0;
-            for (var i = 0; i < roo.Count; i++)
+            for (var i = 0; i < rooms.Count; i++)
             {
-                int rooId = roo[i].Id;
+                int roomId = rooms[i].Id;
                 try
                 {
-                    obj = db.DeviceBills.Where(y => y.Device.RoomId == rooId).ToList();
+                    obj = db.DeviceBills.Where(y => y.Device.RoomId == roomId).ToList();
                     total = (int)obj.Sum(y => y.UnitsConsumed);
                 }
                 catch (Exception e)
@@ -183,13 +183,13 @@ namespace Electroid.Controllers
                 total = 0;
             }
             List<UserRoomData> userroomdata = new List<UserRoomData>();
-            UserRoomData rata = new UserRoomData();
+            UserRoomData roomData = new UserRoomData();
             for (var k = 0; k < roomname.Count; k++)
             {
-                rata.RoomName = roomname[k];
-                rata.Units = (int)units[k];
-                userroomdata.Add(rata);
-                rata = new UserRoomData();
+                roomData.RoomName = roomname[k];
+                roomData.Units = (int)units[k];
+                userroomdata.Add(roomData);
+                roomData = new UserRoomData();
             }
             var pieRoomData = new System.Web.Helpers.Chart(width: 1000, height: 400, theme: null, themePath: null)
            .AddTitle(text: "Rooms Consumption")
@@ -210,23 +210,23 @@ namespace Electroid.Controllers
 
             }
             Database1Entities1 db = new Database1Entities1();
-            List<Room> roo = db.Rooms.Where(x => x.HouseId == id).ToList();
+            List<Room> rooms = db.Rooms.Where(x => x.HouseId == id).ToList();
             List<string> roomname = new List<string>();
-            for (var i = 0; i < roo.Count; i++)
+            for (var i = 0; i < rooms.Count; i++)
             {
                 // adding each room name in list
-                roomname.Add(roo[i].RoomName);
+                roomname.Add(rooms[i].RoomName);
             }
 
             List<DeviceBill> obj = new List<DeviceBill>();
             List<double> units = new List<double>();
             int total = 0;
-            for (var i = 0; i < roo.Count; i++)
+            for (var i = 0; i < rooms.Count; i++)
             {
-                int rooId = roo[i].Id;
+                int roomId = rooms[i].Id;
                 try
                 {
-                    obj = db.DeviceBills.Where(y => y.Device.RoomId == rooId).ToList();
+                    obj = db.DeviceBills.Where(y => y.Device.RoomId == roomId).ToList();
                     total = (int)obj.Sum(y => y.UnitsConsumed);
                 }
                 catch (Exception e)
@@ -237,13 +237,13 @@ namespace Electroid.Controllers
                 total = 0;
             }
             List<UserRoomData> userroomdata = new List<UserRoomData>();
-            UserRoomData rata = new UserRoomData();
+            UserRoomData roomData = new UserRoomData();
             for (var k = 0; k < roomname.Count; k++)
             {
-                rata.RoomName = roomname[k];
-                rata.Units = (int)units[k];
-                userroomdata.Add(rata);
-                rata = new UserRoomData();
+                roomData.RoomName = roomname[k];
+                roomData.Units = (int)units[k];
+                userroomdata.Add(roomData);
+                roomData = new UserRoomData();
             }
             return Json(userroomdata, JsonRequestBehavior.AllowGet);
         }
