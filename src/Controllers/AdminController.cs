@@ -560,7 +560,6 @@ namespace Electroid.Controllers
             if (Session["Use"] != null)
             {
                 Database1Entities1 db = new Database1Entities1();
-                House h = new House();
                 ViewBag.houseId = id;
                 List<House> all = new List<House>();
                 try
@@ -969,7 +968,6 @@ namespace Electroid.Controllers
         {
             if (Session["Use"] != null)
             {
-                TaxationDetail exist = new TaxationDetail();
                 bool success = rep.addTaxationDetail(obj);
                 if (success)
                 {
@@ -1041,7 +1039,6 @@ namespace Electroid.Controllers
 
             double sum = 0;
             List<double> dev_bills_data = new List<double>();
-            List<DeviceBill> bills = new List<DeviceBill>();
             for (int i = 0; i < all_appliances.Count; i++)
             {
                 int idValue = all_appliances[i].Id;
@@ -1090,7 +1087,6 @@ namespace Electroid.Controllers
 
                 double sum = 0;
                 List<double> dev_bills_data = new List<double>();
-                List<DeviceBill> bills = new List<DeviceBill>();
                 for (int i = 0; i < all_appliances.Count; i++)
                 {
                     int idValue = all_appliances[i].Id;

@@ -9,8 +9,6 @@ namespace Electroid.Controllers
 {
     public class HouseController : ApiController
     {
-        Database1Entities1 de = new Database1Entities1();
-
         private IRepository rep = new Repository();
 
         // GET: api/House

@@ -10,7 +10,6 @@ namespace Electroid.Controllers
 {
     public class UserController : ApiController
     {
-        Database1Entities1 de = new Database1Entities1();
         public List<User> Get()
         {
             List<User> users = new List<User>();
@@ -46,7 +45,7 @@ namespace Electroid.Controllers
         {
             
             Database1Entities1 db = new Database1Entities1();
-            obj = new User();
+            User obj = new User();
             User user = new User();
            
             try
@@ -56,15 +55,16 @@ namespace Electroid.Controllers
             catch (Exception ex)
             {
                 return null;
-            } user.Id = obj.Id;
-                user.HouseId = obj.HouseId;
-                user.Name = obj.Name;
-                user.Status = obj.Status;
-                user.Type = obj.Type;
-                user.Age = obj.Age;
-                user.Gender = obj.Gender;
-              
-               return user;
+            }
+            user.Id = obj.Id;
+            user.HouseId = obj.HouseId;
+            user.Name = obj.Name;
+            user.Status = obj.Status;
+            user.Type = obj.Type;
+            user.Age = obj.Age;
+            user.Gender = obj.Gender;
+
+            return user;
         }
 
         // POST api/<controller>
@@ -95,7 +95,6 @@ namespace Electroid.Controllers
         {
             rep.deleteUser(id);
         }
-        private User obj;
         private IRepository rep = new Repository();
     }
 }

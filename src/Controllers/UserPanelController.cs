@@ -47,7 +47,7 @@ namespace Electroid.Controllers
             }
             Database1Entities1 db = new Database1Entities1();
             Room r = new Room();
-            List<Models.Device> device = new List<Models.Device>();
+            List<Device> device = new List<Device>();
             try
             {
                 r = db.Rooms.First(x => x.Id == id);

@@ -536,7 +536,6 @@ namespace Electroid.Models
 
         public List<Device> getDevices(int houseId)
         {
-            List<DeviceStatu> l = new List<DeviceStatu>();
             List<Room> l2 = new List<Room>();
             l2 = de.Rooms.Where(z => z.HouseId == houseId).ToList();
             List<Device> l3 = new List<Device>();
