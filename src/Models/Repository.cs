@@ -128,27 +128,27 @@ namespace Electroid.Models
 
         public List<Device> getDevicesById(int id)
         {
-            List<Room> l = new List<Room>();
-            l = de.Rooms.Where(x => x.HouseId == id).ToList();
-            List<Device> l2 = new List<Device>();
-            l2 = de.Devices.ToList();
-            List<Device> l3 = new List<Device>();
+            List<Room> rooms = new List<Room>();
+            rooms = de.Rooms.Where(x => x.HouseId == id).ToList();
+            List<Device> devices = new List<Device>();
+            devices = de.Devices.ToList();
+            List<Device> houseDevices = new List<Device>();
 
 
-            for (int i = 0; i < l.Count; i++)
+            for (int i = 0; i < rooms.Count; i++)
             {
-                for (int j = 0; j < l2.Count; j++)
+                for (int j = 0; j < devices.Count; j++)
                 {
-                    if (l[i].Id == l2[j].RoomId)
+                    if (rooms[i].Id == devices[j].RoomId)
                     {
-                        l3.Add(l2[j]);
+                        houseDevices.Add(devices[j]);
                  }
                 }
 
             }
 
 
-            return l3.ToList();
+            return houseDevices.ToList();
         }
 
         public bool addDeviceBill(DeviceBill obj)
@@ -536,20 +536,20 @@ namespace Electroid.Models
 
         public List<Device> getDevices(int houseId)
         {
-            List<Room> l2 = new List<Room>();
-            l2 = de.Rooms.Where(z => z.HouseId == houseId).ToList();
-            List<Device> l3 = new List<Device>();
-            List<Device> l4 = new List<Device>();
-            l4 = de.Devices.ToList();
+            List<Room> rooms = new List<Room>();
+            rooms = de.Rooms.Where(z => z.HouseId == houseId).ToList();
+            List<Device> houseDevices = new List<Device>();
+            List<Device> devices = new List<Device>();
+            devices = de.Devices.ToList();
 
 
-            for (int i = 0; i < l4.Count; i++)
+            for (int i = 0; i < devices.Count; i++)
             {
-                for (int j = 0; j < l2.Count; j++)
+                for (int j = 0; j < rooms.Count; j++)
                 {
-                    if (l4[i].RoomId == l2[j].Id)
+                    if (devices[i].RoomId == rooms[j].Id)
                     {
-                        l3.Add(l4[i]);
+                        houseDevices.Add(devices[i]);
                         break;
                     }
                 }
@@ -557,7 +557,7 @@ namespace Electroid.Models
             }
 
 
-            return l3;
+            return houseDevices;
         }
 
         public List<SlabDetail> getSlabDetails(int billId)
@@ -606,13 +606,13 @@ namespace Electroid.Models
         public double totalUnits(House h)
         {
             double sum = 0;
-            List<Room> l = h.Rooms.ToList();
+            List<Room> rooms = h.Rooms.ToList();
          
-            foreach(Room r in l)
+            foreach(Room r in rooms)
             {
-                List<Device> l2 = r.Devices.ToList();
+                List<Device> devices = r.Devices.ToList();
 
-                foreach(Device d in l2)
+                foreach(Device d in devices)
                 {
                     
 
