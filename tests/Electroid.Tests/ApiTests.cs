@@ -2,7 +2,7 @@ using System.Globalization;
 using System.Net;
 using System.Text.Json;
 
-// Jobs 1 to 16: the Web API as the room devices and the phone app call it.
+// The Web API as the room devices and the phone app call it.
 public class ApiTests
 {
     readonly Web web = new Web();
@@ -38,7 +38,7 @@ public class ApiTests
         web.Add("api/Device", new { RoomId = room, ApplianceId = appliance, ArduinoId = 1, Name = name, Status = "Off", Watt = 1000, DeviceId = 1 }, "Name", name);
 
     [Fact]
-    public void ApplianceJob()
+    public void ApplianceCrud()
     {
         string name = Web.Unique("Fan");
         int id = Appliance(name);
@@ -47,7 +47,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void HouseJob()
+    public void HouseCrud()
     {
         int billType = BillType();
         int id = House(billType);
@@ -56,7 +56,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void RoomJob()
+    public void RoomCrud()
     {
         int house = House(BillType());
         string name = Web.Unique("Hall");
@@ -66,7 +66,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void DeviceJob()
+    public void DeviceCrud()
     {
         int room = Room(House(BillType()), Web.Unique("Hall"));
         int appliance = Appliance(Web.Unique("Light"));
@@ -77,7 +77,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void UserJobAndLogin()
+    public void UserCrudAndLogin()
     {
         string name = Web.Unique("user");
         int id = web.Add("api/User", new { Name = name, Password = "pw", Status = "Active", Type = "User", Age = 30, Gender = "M" }, "Name", name);
@@ -91,7 +91,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void BillTypeJob()
+    public void BillTypeCrud()
     {
         int id = BillType();
         Assert.Equal("North", Name("api/BillType", id, "Area"));
@@ -99,7 +99,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void BillTypeDetailJobs()
+    public void SlabTaxationAndOtherTaxCrud()
     {
         int billType = BillType();
         int slab = web.Add("api/SlabDetail", new { BillTypeId = billType, StartingLimit = 0, EndingLimit = 7777, Charges = 4.5 }, "EndingLimit", "7777");
@@ -119,7 +119,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void BillAndDeviceBillJobs()
+    public void BillAndDeviceBillCrud()
     {
         int billType = BillType();
         int house = House(billType);
@@ -137,7 +137,7 @@ public class ApiTests
     }
 
     [Fact]
-    public void DeviceStatusJob()
+    public void DeviceStatusLoggingAndCrud()
     {
         int n = Random.Shared.Next(10000, 99999) * 10;
         Assert.Equal(HttpStatusCode.Created, web.Send(HttpMethod.Get, $"api/DeviceStatus?value={n + 1};2021-01-05 10:00;2021-01-05 12:00;1;1;1").StatusCode);
@@ -148,12 +148,12 @@ public class ApiTests
         UpdateAndDelete("api/DeviceStatus", id, new { Id = id, NonPrimaryDeviceId = n + 4, StartingTime = "2021-01-05T10:00:00", EndingTime = "2021-01-05T11:00:00", UserId = 1, HouseId = 1, RoomId = 1 }, "NonPrimaryDeviceId", (n + 4).ToString());
     }
 
-    // Jobs 13 to 16 on one house, worked out by hand from BillEstimation's formulas:
+    // Bill estimation, device analysis, device details and room detail on one house, worked out by hand from BillEstimation's formulas:
     // a 1000 W device on twice for 2 hours is 4 units; at 5 a unit in the slabs 0-2 and 3-1000 that is
     // 10 + 5 = 15 (the third unit lies between the slabs and carries no charge), then taxation 10% of 15
     // and an other tax of 10 make the bill 26.5. The device also has a bill of an earlier bill type.
     [Fact]
-    public void BillEstimationJobs()
+    public void BillEstimationDeviceAndRoomReports()
     {
         DateTime now = DateTime.Now;
         string month = new DateTime(2000, now.Month, 1).ToString("MMMM", CultureInfo.InvariantCulture).Replace("February", "Feburary") + ":" + now.Year;

@@ -3,7 +3,7 @@ using System.Net;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 
-// The web pages of the master admin and of house users (PLAN.md jobs 18-30), through the running program.
+// The web pages of the master admin and of house users, through the running program.
 public class PortalTests
 {
     record Place(int BillType, int House, int Room, int Appliance, int Device, int Bill, string Name);
