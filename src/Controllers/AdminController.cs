@@ -325,18 +325,18 @@ namespace Electroid.Controllers
             {
                 Database1Entities1 db = new Database1Entities1();
                 Room search = new Room();
-                List<Device> all_rooms = new List<Device>();
+                List<Device> all_devices = new List<Device>();
                 try
                 {
                     search = db.Rooms.First(x => x.Id == Id);
                     ViewBag.searchedRoom = search;
-                    all_rooms = db.Devices.Where(y => y.RoomId == Id).ToList();
+                    all_devices = db.Devices.Where(y => y.RoomId == Id).ToList();
                 }
                 catch
                 {
-                    all_rooms = null;
+                    all_devices = null;
                 }
-                return View(all_rooms);
+                return View(all_devices);
             }
             else
             {
