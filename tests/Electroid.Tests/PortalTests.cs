@@ -58,7 +58,7 @@ public class PortalTests
     static int Value(JsonElement list, string key, string name, string field) =>
         list.EnumerateArray().Single(x => x.GetProperty(key).GetString() == name).GetProperty(field).GetInt32();
 
-    [Fact] // 18
+    [Fact]
     public void SignInLeadsEachTypeToItsPagesAndLogoutEndsTheSession()
     {
         var w = new Web();
@@ -71,7 +71,7 @@ public class PortalTests
         Assert.Contains("Home electricity", admin.Get("UserPanel/roomsView/" + id));
     }
 
-    [Fact] // 18, 17-30
+    [Fact]
     public void WrongLoginShowsTheFormAgainAndPagesWithoutSessionLeadHome()
     {
         var w = new Web();
@@ -83,7 +83,7 @@ public class PortalTests
             Assert.Contains("Home electricity", w.Get(path));
     }
 
-    [Fact] // 19
+    [Fact]
     public void MasterAdminAddsViewsUpdatesAndDeletesAHouse()
     {
         var w = new Web();
@@ -97,7 +97,7 @@ public class PortalTests
         Assert.DoesNotContain(a, Delete(w, w.Get("Admin/viewInfo"), "Admin/deleteHouse/" + h));
     }
 
-    [Fact] // 20
+    [Fact]
     public void MasterAdminAddsUpdatesChecksAndDeletesAUser()
     {
         var w = new Web();
@@ -116,7 +116,7 @@ public class PortalTests
         Assert.DoesNotContain(n, Delete(w, w.Get("Admin/viewUsers"), "Admin/deleteUser/" + id));
     }
 
-    [Fact] // 21
+    [Fact]
     public void MasterAdminUpdatesOwnProfile()
     {
         var w = new Web();
@@ -128,7 +128,7 @@ public class PortalTests
         Assert.Contains("enterHouse", new Web().Post("Admin/LoginCheck", F($"Name={n}&Password=pw")));
     }
 
-    [Fact] // 22
+    [Fact]
     public void MasterAdminAddsViewsUpdatesAndDeletesARoom()
     {
         var w = new Web();
@@ -143,7 +143,7 @@ public class PortalTests
         Assert.DoesNotContain(n, Delete(w, w.Get($"Admin/viewHouse/{p.House}"), $"Admin/deleteRoom/{r}"));
     }
 
-    [Fact] // 23
+    [Fact]
     public void MasterAdminAddsViewsUpdatesAndDeletesADevice()
     {
         var w = new Web();
@@ -161,7 +161,7 @@ public class PortalTests
         Assert.DoesNotContain(n, w.Get($"Admin/viewRoom/{p.Room}"));
     }
 
-    [Fact] // 24
+    [Fact]
     public void MasterAdminAddsUpdatesAndDeletesAnAppliance()
     {
         var w = new Web();
@@ -173,7 +173,7 @@ public class PortalTests
         Assert.DoesNotContain(n, Delete(w, w.Get("Admin/viewAppliances"), $"Admin/deleteAppliance/{a}"));
     }
 
-    [Fact] // 25
+    [Fact]
     public void MasterAdminAddsViewsUpdatesAndDeletesATaxationDetail()
     {
         var w = new Web();
@@ -187,7 +187,7 @@ public class PortalTests
         Assert.DoesNotContain(n, Delete(w, w.Get("Admin/viewAllTaxationDetails"), $"Admin/deleteTaxationDetail/{t}"));
     }
 
-    [Fact] // 26
+    [Fact]
     public void MasterAdminAddsADeviceBillAndADeviceStatus()
     {
         var w = new Web();
@@ -199,7 +199,7 @@ public class PortalTests
         Assert.Matches($"10:00[^<]*</td><td>[^<]*12:00[^<]*</td><td>{id}</td><td>{p.House}</td><td>1</td>", w.Get("Admin/viewAllDevicesStatus"));
     }
 
-    [Fact] // 27
+    [Fact]
     public void AdminAnalysisChartsTheUnitsOfEachApplianceAndHouse()
     {
         var w = new Web();
@@ -222,7 +222,7 @@ public class PortalTests
             Assert.Equal((int)bills.Where(b => houseOf[b.GetProperty("DeviceId").GetInt32()] == h.GetProperty("houseName").GetString()).Sum(b => b.GetProperty("UnitsConsumed").GetDouble()), h.GetProperty("untis").GetInt32());
     }
 
-    [Fact] // 28
+    [Fact]
     public void UserWalksFromRoomsToDevicesToDeviceBills()
     {
         var p = Make(new Web(), 7);
@@ -236,7 +236,7 @@ public class PortalTests
         Assert.Contains($"<td>{p.Bill}</td><td>7</td><td>70</td>", info);
     }
 
-    [Fact] // 29
+    [Fact]
     public void UserUpdatesOwnProfile()
     {
         var p = Make(new Web());
@@ -249,7 +249,7 @@ public class PortalTests
         Assert.DoesNotContain("<h1>x</h1>", other.Get($"UserPanel/viewProfile/{otherId}"));
     }
 
-    [Fact] // 30
+    [Fact]
     public void UserAnalysisChartsTheUnitsOfEachRoomAndAppliance()
     {
         var p = Make(new Web(), 7);
